@@ -1,0 +1,14 @@
+/*
+ * Holds one flag, FillOneRowWhenEmpty, and serializes to XML under a CustomProperties root.
+ */
+using Newtonsoft.Json;
+using System.Xml.Serialization;
+
+namespace GarroLix.Contracts
+{
+    [XmlRoot(Namespace = "http://schemas.ixriren.com/roseaddin/v1.0", ElementName = "CustomProperties")]
+    public class CustomProperties
+    {
+        public bool FillOneRowWhenEmpty { get; set; }
+    }
+}
