@@ -223,7 +223,7 @@ namespace GarroLix
         {
             JsonDataSource database = null;
             var companyParam = instance.Parameters.GetCompanyParameter();
-            if (Context.SelectedCompany.IsAllCompany && companyParam != null && companyParam.ValueType == EditorValueTypeEnum.Company)
+            if (Context.SelectedCompany.IsAllCompany && companyParam != null && companyParam.ValueType == ParamValueType.ContextParameter)
             {
                 // requested for all available companies
                 foreach (var item in Context.Companies)
@@ -524,6 +524,16 @@ namespace GarroLix
                 }
             }
             return false;
+        }
+
+        private void ThisAddIn_Startup(object sender, System.EventArgs e)
+        {
+            Application.WorkbookOpen += Application_WorkbookOpen;
+            Application.WorkbookBeforeSave += Application_WorkbookBeforeSave;
+        }
+
+        private void ThisAddIn_Shutdown(object sender, System.EventArgs e)
+        {
         }
 
         #region VSTO generated code

@@ -440,14 +440,16 @@ namespace GarroLix.Contracts
     public enum ParamValueType
     {
         None = 0,
+        ContextParameter = None,
         Value = 1,
-        Formula = 2
+        Formula = 2,
+        Null = 3
     }
 
     [Serializable]
     public enum SortDirection
     {
-        [System.ComponentModel.DataAnnotations.Display(Description = "RES_None", ResourceType = typeof(GarroLix.Properties.Resources))]
+        [System.ComponentModel.DataAnnotations.Display(Description = "RES_SortByNone", ResourceType = typeof(GarroLix.Properties.Resources))]
         None = 0,
         [System.ComponentModel.DataAnnotations.Display(Description = "RES_SortByAsc", ResourceType = typeof(GarroLix.Properties.Resources))]
         Asc = 1,

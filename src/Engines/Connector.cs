@@ -9,7 +9,6 @@
  * so a token must be in place, normally through AuthenticateAsync, before any data call.
  */
 using Microsoft.Office.Interop.Excel;
-using Microsoft.Office.Tools.Excel.Extensions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Linq;
@@ -17,11 +16,9 @@ using Newtonsoft.Json.Serialization;
 using GarroLix.Auth;
 using GarroLix.Contracts;
 using GarroLix.Entities;
-using GarroLix.Enums;
 using GarroLix.Exceptions;
 using GarroLix.Extensions;
 using GarroLix.Properties;
-using GarroLix.Robustness;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -171,7 +171,7 @@ namespace GarroLix.Engines
                 var pages = 1;
 
                 var appDefResult = await Connector.GetAsync<ODataValueResponse<AppDefinition>>(
-                    url: AppConfiguration.Environment.AppsBaseAddress,
+                    host: AppConfiguration.Environment.AppsBaseAddress,
                     path: "/api/v2/appdefinitions/odata",
                     query: Helpers.BuildODataQuery(
                         selectMembers: "Key",
@@ -200,7 +200,7 @@ namespace GarroLix.Engines
                         }
 
                         var d = await Connector.GetAsync<ODataValueResponse<Subscription>>(
-                            url: AppConfiguration.Environment.AppsBaseAddress,
+                            host: AppConfiguration.Environment.AppsBaseAddress,
                             path: "/api/v2/appinstances/odata",
                             query: Helpers.BuildODataQuery(
                                 selectMembers: $"Description, Key, OrganizationKey, WorkspaceKey, SharedKey, Group",

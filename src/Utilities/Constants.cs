@@ -2,7 +2,7 @@ namespace GarroLix.Utilities
 {
     internal static class Constants
     {
-        public const string XmlNameSpace = "http://schemas.vendor.example/roseaddin/v1.0";
+        public const string XmlNameSpace = "http://schemas.ixriren.com/roseaddin/v1.0";
         public const string DataTablePrefix = "ROSEXLS_";
         public const int RowCountPerRequest = 1000;
         public const int MaxDataRowCount = 30000;
