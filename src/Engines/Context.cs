@@ -174,9 +174,9 @@ namespace GarroLix.Engines
                     host: AppConfiguration.Environment.AppsBaseAddress,
                     path: "/api/v2/appdefinitions/odata",
                     query: Helpers.BuildODataQuery(
-                        selectMembers: "Key",
-                        filterList: $"features/any(f: f/key eq 'claim_xls_addin')",
-                        miscFilters: new string[]
+                        selectFields: "Key",
+                        filterFields: $"features/any(f: f/key eq 'claim_xls_addin')",
+                        otherFields: new string[]
                         {
                             $"$top={pageSize}"
                         }
@@ -203,9 +203,9 @@ namespace GarroLix.Engines
                             host: AppConfiguration.Environment.AppsBaseAddress,
                             path: "/api/v2/appinstances/odata",
                             query: Helpers.BuildODataQuery(
-                                selectMembers: $"Description, Key, OrganizationKey, WorkspaceKey, SharedKey, Group",
-                                filterList: $"Group in ('{AppConfiguration.Environment.PeopleGroup}') and State eq 'Active' and appDefinitionKey in ({appDefFilter})" + $"{appVersionFilter}",
-                                miscFilters: new string[]
+                                selectFields: $"Description, Key, OrganizationKey, WorkspaceKey, SharedKey, Group",
+                                filterFields: $"Group in ('{AppConfiguration.Environment.PeopleGroup}') and State eq 'Active' and appDefinitionKey in ({appDefFilter})" + $"{appVersionFilter}",
+                                otherFields: new string[]
                                 {
                                     $"$top={pageSize}",
                                     $"$skip={pageSize * page}"

@@ -1,0 +1,194 @@
+// Stand-in for Office core (Microsoft.Office.Core), the VSTO startup attribute and WPF's keyboard
+// state (System.Windows.Input): custom XML parts over System.Xml, the UI language, the ribbon
+// control sizes, and the modifier keys read from Windows Forms. Only what the add-in uses.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Xml;
+
+namespace Microsoft.Office.Core
+{
+    public enum MsoAppLanguageID { msoLanguageIDUI = 2 }
+
+    public enum RibbonControlSize { RibbonControlSizeRegular = 0, RibbonControlSizeLarge = 1 }
+
+    /// <summary>Excel's language settings: the UI language is the process's UI culture.</summary>
+    public class LanguageSettings
+    {
+        public int get_LanguageID(MsoAppLanguageID id) => CultureInfo.CurrentUICulture.LCID;
+    }
+
+    /// <summary>A workbook's custom XML parts.</summary>
+    public class CustomXMLParts : IEnumerable
+    {
+        private readonly List<CustomXMLPart> parts;
+        private readonly CustomXMLParts owner;
+
+        public CustomXMLParts() : this(new List<CustomXMLPart>(), null) { }
+
+        private CustomXMLParts(List<CustomXMLPart> parts, CustomXMLParts owner)
+        {
+            this.parts = parts;
+            this.owner = owner ?? this;
+        }
+
+        public int Count => parts.Count;
+
+        public CustomXMLPart this[object index] => index is string id ? SelectByID(id) : parts[Convert.ToInt32(index) - 1];
+
+        /// <summary>Adds a part holding the given XML, with a new id like {0F8A...}.</summary>
+        public CustomXMLPart Add(string xml)
+        {
+            var doc = new XmlDocument { PreserveWhitespace = true };
+            doc.LoadXml(xml);
+            var part = new CustomXMLPart(owner, "{" + Guid.NewGuid().ToString().ToUpperInvariant() + "}", doc);
+            owner.parts.Add(part);
+            return part;
+        }
+
+        public CustomXMLPart SelectByID(string id) => parts.FirstOrDefault(p => string.Equals(p.Id, id, StringComparison.OrdinalIgnoreCase));
+
+        /// <summary>The parts whose root element is in the given namespace.</summary>
+        public CustomXMLParts SelectByNamespace(string namespaceUri) =>
+            new CustomXMLParts(parts.Where(p => p.NamespaceURI == namespaceUri).ToList(), owner);
+
+        internal void Remove(CustomXMLPart part) => parts.Remove(part);
+
+        public IEnumerator GetEnumerator() => parts.ToList().GetEnumerator();
+    }
+
+    public class CustomXMLPart
+    {
+        private readonly CustomXMLParts owner;
+        private readonly XmlDocument document;
+
+        internal CustomXMLPart(CustomXMLParts owner, string id, XmlDocument document)
+        {
+            this.owner = owner;
+            this.document = document;
+            Id = id;
+        }
+
+        public string Id { get; }
+
+        /// <summary>The part's current XML.</summary>
+        public string XML => document.OuterXml;
+
+        public string NamespaceURI => document.DocumentElement?.NamespaceURI ?? string.Empty;
+
+        public CustomXMLNode DocumentElement => document.DocumentElement == null ? null : new CustomXMLNode(document.DocumentElement);
+
+        public void Delete() => owner.Remove(this);
+    }
+
+    public class CustomXMLNode
+    {
+        private readonly XmlNode node;
+
+        internal CustomXMLNode(XmlNode node) => this.node = node;
+
+        public string BaseName => node.LocalName;
+
+        public string NamespaceURI => node.NamespaceURI;
+
+        public string XML => node.OuterXml;
+
+        public string Text => node.InnerText;
+
+        /// <summary>The child nodes as they are when enumerated.</summary>
+        public CustomXMLNodes ChildNodes => new CustomXMLNodes(node);
+
+        public void Delete() => node.ParentNode?.RemoveChild(node);
+
+        /// <summary>Appends the given XML as the last children of this node, namespaces as written.</summary>
+        public void AppendChildSubtree(string xml)
+        {
+            var fragment = new XmlDocument { PreserveWhitespace = true };
+            fragment.LoadXml("<fragment>" + xml + "</fragment>");
+            foreach (XmlNode child in fragment.DocumentElement.ChildNodes.Cast<XmlNode>().ToList())
+                node.AppendChild(node.OwnerDocument.ImportNode(child, true));
+        }
+    }
+
+    public class CustomXMLNodes : IEnumerable
+    {
+        private readonly XmlNode parent;
+
+        internal CustomXMLNodes(XmlNode parent) => this.parent = parent;
+
+        public int Count => parent.ChildNodes.Count;
+
+        public CustomXMLNode this[int index] => new CustomXMLNode(parent.ChildNodes[index - 1]);
+
+        public IEnumerator GetEnumerator() =>
+            parent.ChildNodes.Cast<XmlNode>().ToList().Select(n => new CustomXMLNode(n)).GetEnumerator();
+    }
+}
+
+namespace Microsoft.VisualStudio.Tools.Applications.Runtime
+{
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class StartupObjectAttribute : Attribute
+    {
+        public StartupObjectAttribute(int index) => Index = index;
+
+        public int Index { get; }
+    }
+}
+
+namespace System.Windows.Input
+{
+    using System.Windows.Forms;
+
+    public enum Key { LeftShift = 116, RightShift, LeftCtrl, RightCtrl, LeftAlt, RightAlt }
+
+    /// <summary>The state of the modifier keys, read from Windows Forms (left and right count alike).</summary>
+    public static class Keyboard
+    {
+        private static Keys held;
+
+        public static bool IsKeyDown(Key key)
+        {
+            var mask = ToModifier(key);
+            return ((Control.ModifierKeys | held) & mask) == mask;
+        }
+
+        /// <summary>Stand-in only: holds the keys down, as a user would, until the result is disposed.</summary>
+        public static IDisposable Hold(params Key[] keys)
+        {
+            var mask = keys.Aggregate(Keys.None, (m, k) => m | ToModifier(k));
+            held |= mask;
+            return new Release(() => held &= ~mask);
+        }
+
+        private static Keys ToModifier(Key key)
+        {
+            switch (key)
+            {
+                case Key.LeftCtrl:
+                case Key.RightCtrl:
+                    return Keys.Control;
+                case Key.LeftAlt:
+                case Key.RightAlt:
+                    return Keys.Alt;
+                default:
+                    return Keys.Shift;
+            }
+        }
+
+        private sealed class Release : IDisposable
+        {
+            private Action action;
+
+            public Release(Action action) => this.action = action;
+
+            public void Dispose()
+            {
+                action?.Invoke();
+                action = null;
+            }
+        }
+    }
+}

@@ -1,0 +1,96 @@
+// Test helper: runs the stand-in Excel window with the add-in loaded, as stubs/ExcelHost does, on
+// one UI thread shared by all tests (the add-in's Globals allow one add-in a process), and lets a
+// test act on it the way a user would: click, wait for a dialog, answer it.
+using System;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using Microsoft.Office.Tools;
+using Office.StandIn;
+using Xunit;
+using XL = Microsoft.Office.Interop.Excel;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace GarroLix.Tests
+{
+    internal static class Excel
+    {
+        public static XL.Application App { get; private set; }
+
+        public static ThisAddIn AddIn { get; private set; }
+
+        public static ExcelWindow Window { get; private set; }
+
+        public static RoseRibbon Ribbon => Globals.Ribbons.RoseRibbon;
+
+        static Excel()
+        {
+            Properties.Settings.Default.Token = null;
+            var ready = new ManualResetEventSlim();
+            Exception error = null;
+            XL.Application app = null;
+            ExcelWindow window = null;
+            ThisAddIn addIn = null;
+            var ui = new Thread(() =>
+            {
+                try
+                {
+                    app = new XL.Application();
+                    app.Workbooks.Add();
+                    window = new ExcelWindow(app);
+                    GC.KeepAlive(window.Handle);
+                    addIn = AddInHost.Load(app, factory => new ThisAddIn(factory, null));
+                    window.ShowRibbons(addIn.Ribbons);
+                    window.Shown += (s, e) => ready.Set();
+                    Application.Run(window);
+                }
+                catch (Exception ex)
+                {
+                    error = ex;
+                    ready.Set();
+                }
+            });
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.IsBackground = true;
+            ui.Start();
+            Assert.True(ready.Wait(TimeSpan.FromSeconds(60)), "the stand-in Excel window did not start");
+            Assert.Null(error);
+            (App, Window, AddIn) = (app, window, addIn);
+        }
+
+        public static T Ui<T>(Func<T> func) => (T)Window.Invoke(func);
+
+        public static void Ui(Action action) => Window.Invoke(action);
+
+        /// <summary>Clicks as a user does: the click runs on the UI thread while the test goes on.</summary>
+        public static void Click(Microsoft.Office.Tools.Ribbon.RibbonButton button) => Window.BeginInvoke(new Action(button.PerformClick));
+
+        /// <summary>Waits for an open form of type T (a dialog or a message box) and returns it.</summary>
+        public static T WaitFor<T>(Func<T, bool> match = null, int seconds = 60) where T : Form
+        {
+            var until = DateTime.Now.AddSeconds(seconds);
+            while (DateTime.Now < until)
+            {
+                var form = Ui(() => Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && (match == null || match(f))));
+                if (form != null)
+                {
+                    return form;
+                }
+                Thread.Sleep(100);
+            }
+            throw new TimeoutException("no " + typeof(T).Name + " was shown");
+        }
+
+        /// <summary>Waits until the condition, read on the UI thread, holds.</summary>
+        public static void WaitUntil(Func<bool> condition, int seconds = 120)
+        {
+            var until = DateTime.Now.AddSeconds(seconds);
+            while (!Ui(condition))
+            {
+                Assert.True(DateTime.Now < until, "timed out");
+                Thread.Sleep(100);
+            }
+        }
+    }
+}
