@@ -14,13 +14,11 @@ namespace Microsoft.Office.Core
 
     public enum RibbonControlSize { RibbonControlSizeRegular = 0, RibbonControlSizeLarge = 1 }
 
-    /// <summary>Excel's language settings: the UI language is the process's UI culture.</summary>
     public class LanguageSettings
     {
         public int get_LanguageID(MsoAppLanguageID id) => CultureInfo.CurrentUICulture.LCID;
     }
 
-    /// <summary>A workbook's custom XML parts.</summary>
     public class CustomXMLParts : IEnumerable
     {
         private readonly List<CustomXMLPart> parts;
@@ -36,8 +34,6 @@ namespace Microsoft.Office.Core
 
         public int Count => parts.Count;
 
-        public CustomXMLPart this[object index] => index is string id ? SelectByID(id) : parts[Convert.ToInt32(index) - 1];
-
         /// <summary>Adds a part holding the given XML, with a new id like {0F8A...}.</summary>
         public CustomXMLPart Add(string xml)
         {
@@ -50,7 +46,6 @@ namespace Microsoft.Office.Core
 
         public CustomXMLPart SelectByID(string id) => parts.FirstOrDefault(p => string.Equals(p.Id, id, StringComparison.OrdinalIgnoreCase));
 
-        /// <summary>The parts whose root element is in the given namespace.</summary>
         public CustomXMLParts SelectByNamespace(string namespaceUri) =>
             new CustomXMLParts(parts.Where(p => p.NamespaceURI == namespaceUri).ToList(), owner);
 
@@ -73,12 +68,11 @@ namespace Microsoft.Office.Core
 
         public string Id { get; }
 
-        /// <summary>The part's current XML.</summary>
         public string XML => document.OuterXml;
 
-        public string NamespaceURI => document.DocumentElement?.NamespaceURI ?? string.Empty;
+        public string NamespaceURI => document.DocumentElement.NamespaceURI;
 
-        public CustomXMLNode DocumentElement => document.DocumentElement == null ? null : new CustomXMLNode(document.DocumentElement);
+        public CustomXMLNode DocumentElement => new CustomXMLNode(document.DocumentElement);
 
         public void Delete() => owner.Remove(this);
     }
@@ -90,12 +84,6 @@ namespace Microsoft.Office.Core
         internal CustomXMLNode(XmlNode node) => this.node = node;
 
         public string BaseName => node.LocalName;
-
-        public string NamespaceURI => node.NamespaceURI;
-
-        public string XML => node.OuterXml;
-
-        public string Text => node.InnerText;
 
         /// <summary>The child nodes as they are when enumerated.</summary>
         public CustomXMLNodes ChildNodes => new CustomXMLNodes(node);
@@ -120,10 +108,7 @@ namespace Microsoft.Office.Core
 
         public int Count => parent.ChildNodes.Count;
 
-        public CustomXMLNode this[int index] => new CustomXMLNode(parent.ChildNodes[index - 1]);
-
-        public IEnumerator GetEnumerator() =>
-            parent.ChildNodes.Cast<XmlNode>().ToList().Select(n => new CustomXMLNode(n)).GetEnumerator();
+        public IEnumerator GetEnumerator() => parent.ChildNodes.Cast<XmlNode>().ToList().Select(n => new CustomXMLNode(n)).GetEnumerator();
     }
 }
 
@@ -149,46 +134,26 @@ namespace System.Windows.Input
     {
         private static Keys held;
 
-        public static bool IsKeyDown(Key key)
-        {
-            var mask = ToModifier(key);
-            return ((Control.ModifierKeys | held) & mask) == mask;
-        }
+        public static bool IsKeyDown(Key key) => ((Control.ModifierKeys | held) & ToModifier(key)) != 0;
 
         /// <summary>Stand-in only: holds the keys down, as a user would, until the result is disposed.</summary>
         public static IDisposable Hold(params Key[] keys)
         {
             var mask = keys.Aggregate(Keys.None, (m, k) => m | ToModifier(k));
             held |= mask;
-            return new Release(() => held &= ~mask);
+            return new Release(mask);
         }
 
-        private static Keys ToModifier(Key key)
-        {
-            switch (key)
-            {
-                case Key.LeftCtrl:
-                case Key.RightCtrl:
-                    return Keys.Control;
-                case Key.LeftAlt:
-                case Key.RightAlt:
-                    return Keys.Alt;
-                default:
-                    return Keys.Shift;
-            }
-        }
+        private static Keys ToModifier(Key key) =>
+            key == Key.LeftCtrl || key == Key.RightCtrl ? Keys.Control : key == Key.LeftAlt || key == Key.RightAlt ? Keys.Alt : Keys.Shift;
 
         private sealed class Release : IDisposable
         {
-            private Action action;
+            private readonly Keys mask;
 
-            public Release(Action action) => this.action = action;
+            public Release(Keys mask) => this.mask = mask;
 
-            public void Dispose()
-            {
-                action?.Invoke();
-                action = null;
-            }
+            public void Dispose() => held &= ~mask;
         }
     }
 }

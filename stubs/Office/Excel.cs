@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Runtime.InteropServices;
-using System.Text;
 using System.Text.RegularExpressions;
 using Microsoft.Office.Core;
 
@@ -30,6 +29,7 @@ namespace Microsoft.Office.Interop.Excel
 
     public class Application : _Application
     {
+        private static readonly Regex R1C1 = new Regex(@"(?<![\w.$])R(\d+)C(\d+)(?![\w(])", RegexOptions.IgnoreCase);
         private object statusBar = false;
 
         public Application() => Workbooks = new Workbooks(this);
@@ -47,7 +47,6 @@ namespace Microsoft.Office.Interop.Excel
 
         public object ActiveSheet => ActiveWorkbook?.ActiveSheet;
 
-        /// <summary>The selected cell of the active sheet.</summary>
         public Range ActiveCell => (ActiveSheet as Worksheet)?.SelectedCell;
 
         public Window ActiveWindow { get; } = new Window();
@@ -65,7 +64,7 @@ namespace Microsoft.Office.Interop.Excel
             }
         }
 
-        /// <summary>A small prompt window: the typed text, or false when cancelled.</summary>
+        /// <summary>A small prompt window, owned by Excel's window: the typed text, or false when cancelled.</summary>
         public object InputBox(string Prompt, object Title, object Default, object Left, object Top, object HelpFile, object HelpContextID, object Type)
         {
             var text = Default == null || Default is System.Reflection.Missing ? string.Empty : Convert.ToString(Default);
@@ -85,30 +84,21 @@ namespace Microsoft.Office.Interop.Excel
         public object ConvertFormula(object Formula, XlReferenceStyle FromReferenceStyle, object ToReferenceStyle, object ToAbsolute)
         {
             var formula = Formula as string ?? throw new COMException("The formula must be text.", ExcelError.Hresult);
-            var to = ToReferenceStyle is XlReferenceStyle style ? style : XlReferenceStyle.xlA1;
-            if (FromReferenceStyle != XlReferenceStyle.xlR1C1 || to != XlReferenceStyle.xlA1)
+            if (FromReferenceStyle != XlReferenceStyle.xlR1C1 || (ToReferenceStyle as XlReferenceStyle? ?? XlReferenceStyle.xlA1) != XlReferenceStyle.xlA1)
                 return formula;
-            var kind = ToAbsolute is XlReferenceType type ? type : XlReferenceType.xlAbsolute;
-            bool absRow = kind == XlReferenceType.xlAbsolute || kind == XlReferenceType.xlAbsRowRelColumn;
-            bool absCol = kind == XlReferenceType.xlAbsolute || kind == XlReferenceType.xlRelRowAbsColumn;
-            var result = new StringBuilder();
+            var kind = ToAbsolute as XlReferenceType? ?? XlReferenceType.xlAbsolute;
+            string row = kind == XlReferenceType.xlAbsolute || kind == XlReferenceType.xlAbsRowRelColumn ? "$" : "";
+            string column = kind == XlReferenceType.xlAbsolute || kind == XlReferenceType.xlRelRowAbsColumn ? "$" : "";
             var parts = formula.Split('"');
-            for (int i = 0; i < parts.Length; i++)
-            {
-                if (i > 0)
-                    result.Append('"');
-                result.Append(i % 2 == 1 ? parts[i] : R1C1.Replace(parts[i], m =>
-                    (absCol ? "$" : "") + ExcelAddress.ColumnName(int.Parse(m.Groups[2].Value)) + (absRow ? "$" : "") + m.Groups[1].Value));
-            }
-            return result.ToString();
+            for (int i = 0; i < parts.Length; i += 2)
+                parts[i] = R1C1.Replace(parts[i], m => column + ExcelAddress.ColumnName(int.Parse(m.Groups[2].Value)) + row + m.Groups[1].Value);
+            return string.Join("\"", parts);
         }
 
         /// <summary>A cell reference gives its Range, a number or quoted text gives itself, anything else an error value.</summary>
         public object Evaluate(object Name)
         {
-            var text = (Convert.ToString(Name, CultureInfo.InvariantCulture) ?? string.Empty).Trim();
-            if (text.StartsWith("="))
-                text = text.Substring(1).Trim();
+            var text = Convert.ToString(Name, CultureInfo.InvariantCulture)?.Trim().TrimStart('=').Trim() ?? string.Empty;
             if (text.Length == 0)
                 return ExcelError.Value;
             if (double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out double number))
@@ -116,15 +106,13 @@ namespace Microsoft.Office.Interop.Excel
             var quoted = Regex.Match(text, "^\"((?:[^\"]|\"\")*)\"$");
             if (quoted.Success)
                 return quoted.Groups[1].Value.Replace("\"\"", "\"");
-            if (string.Equals(text, "TRUE", StringComparison.OrdinalIgnoreCase) || string.Equals(text, "FALSE", StringComparison.OrdinalIgnoreCase))
-                return string.Equals(text, "TRUE", StringComparison.OrdinalIgnoreCase);
-            var reference = ExcelAddress.Parse(text);
-            if (reference == null)
+            if (bool.TryParse(text, out bool flag))
+                return flag;
+            var address = ExcelAddress.Parse(text);
+            if (address == null)
                 return ExcelError.Name;
-            var sheet = reference.Sheet == null
-                ? ActiveSheet as Worksheet
-                : ActiveWorkbook?.Worksheets.Cast<Worksheet>().FirstOrDefault(w => string.Equals(w.Name, reference.Sheet, StringComparison.OrdinalIgnoreCase));
-            return sheet == null ? ExcelError.Ref : (object)reference.ToRange(sheet);
+            var sheet = address.Sheet == null ? ActiveSheet as Worksheet : (Worksheet)ActiveWorkbook?.Worksheets[address.Sheet];
+            return sheet == null ? ExcelError.Ref : (object)address.ToRange(sheet);
         }
 
         internal void OnWorkbookOpen(Workbook workbook) => WorkbookOpen?.Invoke(workbook);
@@ -142,8 +130,6 @@ namespace Microsoft.Office.Interop.Excel
                 workbook.Saved = false;
             Changed?.Invoke(this, EventArgs.Empty);
         }
-
-        private static readonly Regex R1C1 = new Regex(@"(?<![\w.$])R(\d+)C(\d+)(?![\w(])", RegexOptions.IgnoreCase);
     }
 
     /// <summary>Excel's window: Hwnd is the handle of the stand-in window (0 while none is shown).</summary>
@@ -170,28 +156,22 @@ namespace Microsoft.Office.Interop.Excel
         /// <summary>Stand-in only: the names of the closed workbooks kept in memory.</summary>
         public IEnumerable<string> ClosedNames => closed.Keys.ToList();
 
-        /// <summary>A new workbook with one empty sheet, made the active one.</summary>
         public Workbook Add()
         {
-            string name;
-            do
-                name = "Book" + ++created;
-            while (closed.ContainsKey(name));
-            return Activate(new Workbook(application, name));
+            while (closed.ContainsKey("Book" + ++created)) { }
+            return Activate(new Workbook(application, "Book" + created));
         }
 
         /// <summary>Opens a workbook closed earlier (by name) and raises WorkbookOpen.</summary>
         public Workbook Open(string Filename)
         {
             var name = System.IO.Path.GetFileName(Filename);
-            var workbook = this[name];
-            if (workbook != null)
-                return Activate(workbook);
-            if (!closed.TryGetValue(name, out workbook))
+            if (this[name] != null)
+                return Activate(this[name]);
+            if (!closed.TryGetValue(name, out Workbook workbook))
                 throw new COMException($"Sorry, we couldn't find {Filename}.", ExcelError.Hresult);
             closed.Remove(name);
-            Activate(workbook);
-            application.OnWorkbookOpen(workbook);
+            application.OnWorkbookOpen(Activate(workbook));
             return workbook;
         }
 
@@ -234,8 +214,6 @@ namespace Microsoft.Office.Interop.Excel
 
         public string Name { get; }
 
-        public string FullName => Name;
-
         public Sheets Worksheets { get; }
 
         public object ActiveSheet { get; internal set; }
@@ -246,12 +224,7 @@ namespace Microsoft.Office.Interop.Excel
 
         public void Activate() => Application.Workbooks.Activate(this);
 
-        /// <summary>Raises WorkbookBeforeSave; unless cancelled, the workbook counts as saved.</summary>
-        public void Save()
-        {
-            if (!Application.OnWorkbookBeforeSave(this))
-                Saved = true;
-        }
+        public void Save() => Saved |= !Application.OnWorkbookBeforeSave(this);
 
         public void Close() => Application.Workbooks.Close(this);
     }
@@ -269,7 +242,6 @@ namespace Microsoft.Office.Interop.Excel
             ? sheets.FirstOrDefault(w => string.Equals(w.Name, name, StringComparison.OrdinalIgnoreCase))
             : sheets[Convert.ToInt32(index) - 1];
 
-        /// <summary>Adds a sheet after the last one and activates it.</summary>
         public object Add()
         {
             int n = sheets.Count + 1;
@@ -284,12 +256,12 @@ namespace Microsoft.Office.Interop.Excel
         public IEnumerator GetEnumerator() => sheets.ToList().GetEnumerator();
     }
 
-    /// <summary>Excel's error values as Evaluate returns them (Int32).</summary>
+    /// <summary>Excel's error values as Evaluate returns them (Int32), and its HRESULT for refused calls.</summary>
     internal static class ExcelError
     {
         public const int Hresult = unchecked((int)0x800A03EC);
-        public const int Ref = unchecked((int)0x800A0000) + 2023;
         public const int Value = unchecked((int)0x800A0000) + 2015;
+        public const int Ref = unchecked((int)0x800A0000) + 2023;
         public const int Name = unchecked((int)0x800A0000) + 2029;
     }
 
@@ -316,8 +288,8 @@ namespace Microsoft.Office.Interop.Excel
             };
             a.Column2 = m.Groups["c2"].Success ? ColumnNumber(m.Groups["c2"].Value) : a.Column1;
             a.Row2 = m.Groups["r2"].Success ? int.Parse(m.Groups["r2"].Value) : a.Row1;
-            bool valid = new[] { a.Row1, a.Row2 }.All(r => r >= 1 && r <= Worksheet.MaxRows)
-                && new[] { a.Column1, a.Column2 }.All(c => c >= 1 && c <= Worksheet.MaxColumns);
+            bool valid = Math.Min(a.Row1, a.Row2) >= 1 && Math.Max(a.Row1, a.Row2) <= Worksheet.MaxRows
+                && Math.Max(a.Column1, a.Column2) <= Worksheet.MaxColumns;
             return valid ? a : null;
         }
 
@@ -326,14 +298,8 @@ namespace Microsoft.Office.Interop.Excel
 
         public static int ColumnNumber(string letters) => letters.ToUpperInvariant().Aggregate(0, (n, ch) => n * 26 + ch - 'A' + 1);
 
-        public static string Name(int row, int column) => "$" + ColumnName(column) + "$" + row;
+        public static string ColumnName(int column) => column <= 0 ? string.Empty : ColumnName((column - 1) / 26) + (char)('A' + (column - 1) % 26);
 
-        public static string ColumnName(int column)
-        {
-            var name = string.Empty;
-            for (; column > 0; column = (column - 1) / 26)
-                name = (char)('A' + (column - 1) % 26) + name;
-            return name;
-        }
+        public static string Name(int row, int column) => "$" + ColumnName(column) + "$" + row;
     }
 }

@@ -47,21 +47,7 @@ namespace Microsoft.Office.Interop.Excel
 
         public ListObjects ListObjects { get; }
 
-        /// <summary>All cells of the sheet: Cells[row, column] gives one.</summary>
         public Range Cells => new Range(this, 1, 1, MaxRows, MaxColumns);
-
-        /// <summary>The range at an A1 address ("B2", "A1:C3"), or between two cells.</summary>
-        public Range get_Range(object Cell1, object Cell2 = null)
-        {
-            var first = Cell1 as Range ?? ExcelAddress.Parse(Convert.ToString(Cell1))?.ToRange(this)
-                ?? throw new COMException("Invalid reference.", ExcelError.Hresult);
-            if (Cell2 == null)
-                return first;
-            var second = Cell2 as Range ?? get_Range(Cell2);
-            int top = Math.Min(first.Row, second.Row), left = Math.Min(first.Column, second.Column);
-            return new Range(this, top, left, Math.Max(first.Row + first.RowCount, second.Row + second.RowCount) - top,
-                Math.Max(first.Column + first.ColumnCount, second.Column + second.ColumnCount) - left);
-        }
 
         public void Activate()
         {
@@ -72,8 +58,7 @@ namespace Microsoft.Office.Interop.Excel
                 Changed();
         }
 
-        /// <summary>The sheet's pivot tables, or one of them by index or name.</summary>
-        public object PivotTables(object Index = null) => Index == null ? pivotTables : (object)pivotTables.Item(Index);
+        public object PivotTables() => pivotTables;
 
         internal Range SelectedCell => new Range(this, SelectedRow, SelectedColumn, 1, 1);
 
@@ -110,71 +95,42 @@ namespace Microsoft.Office.Interop.Excel
         public string Formula;
 
         /// <summary>What Excel shows in the cell (a formula shows as its text here).</summary>
-        public string Text
-        {
-            get
-            {
-                if (Formula != null)
-                    return Formula;
-                switch (Value)
-                {
-                    case double d:
-                        return d.ToString("G15", CultureInfo.CurrentCulture);
-                    case bool b:
-                        return b ? "TRUE" : "FALSE";
-                    case DateTime t:
-                        return t.TimeOfDay == TimeSpan.Zero ? t.ToShortDateString() : t.ToString(CultureInfo.CurrentCulture);
-                    default:
-                        return Convert.ToString(Value, CultureInfo.CurrentCulture);
-                }
-            }
-        }
+        public string Text => Formula ?? (Value is double d ? d.ToString("G15", CultureInfo.CurrentCulture)
+            : Value is bool b ? (b ? "TRUE" : "FALSE")
+            : Value is DateTime t && t.TimeOfDay == TimeSpan.Zero ? t.ToShortDateString()
+            : Convert.ToString(Value, CultureInfo.CurrentCulture));
 
-        /// <summary>Values as Excel keeps them: numbers as double, dates, booleans and text.</summary>
+        /// <summary>Values as Excel keeps them: numbers as double, dates, booleans and text (never empty).</summary>
         public static object Normalize(object value)
         {
-            switch (value)
+            if (value is DateTimeOffset offset)
+                return offset.DateTime;
+            if (!(value is IConvertible c))
+                return value == null ? null : Normalize(value.ToString());
+            switch (c.GetTypeCode())
             {
-                case null:
+                case TypeCode.Empty:
+                case TypeCode.DBNull:
                     return null;
-                case string s:
-                    return s.Length == 0 ? null : s;
-                case DateTimeOffset o:
-                    return o.DateTime;
-                case IConvertible c:
-                    switch (c.GetTypeCode())
-                    {
-                        case TypeCode.Empty:
-                        case TypeCode.DBNull:
-                            return null;
-                        case TypeCode.Boolean:
-                            return c.ToBoolean(CultureInfo.InvariantCulture);
-                        case TypeCode.DateTime:
-                            return c.ToDateTime(CultureInfo.InvariantCulture);
-                        case TypeCode.Char:
-                        case TypeCode.String:
-                            return Normalize(c.ToString(CultureInfo.InvariantCulture));
-                        default:
-                            return c.ToDouble(CultureInfo.InvariantCulture);
-                    }
+                case TypeCode.Boolean:
+                    return c.ToBoolean(CultureInfo.InvariantCulture);
+                case TypeCode.DateTime:
+                    return c.ToDateTime(CultureInfo.InvariantCulture);
+                case TypeCode.Char:
+                case TypeCode.String:
+                    var text = c.ToString(CultureInfo.InvariantCulture);
+                    return text.Length == 0 ? null : text;
                 default:
-                    return Normalize(value.ToString());
+                    return c.ToDouble(CultureInfo.InvariantCulture);
             }
         }
 
-        /// <summary>Text as a user types it: a number, TRUE/FALSE, a date, or text.</summary>
-        public static object Parse(string text)
-        {
-            if (string.IsNullOrWhiteSpace(text))
-                return null;
-            if (double.TryParse(text, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.CurrentCulture, out double d))
-                return d;
-            if (bool.TryParse(text, out bool b))
-                return b;
-            if (DateTime.TryParse(text, CultureInfo.CurrentCulture, DateTimeStyles.None, out DateTime t))
-                return t;
-            return text;
-        }
+        public static object Parse(string text) =>
+            string.IsNullOrWhiteSpace(text) ? null
+            : double.TryParse(text, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.CurrentCulture, out double d) ? d
+            : bool.TryParse(text, out bool b) ? b
+            : DateTime.TryParse(text, CultureInfo.CurrentCulture, DateTimeStyles.None, out DateTime t) ? t
+            : (object)text;
     }
 
     public class Range
@@ -202,30 +158,27 @@ namespace Microsoft.Office.Interop.Excel
 
         public string Address => ExcelAddress.Name(Row, Column) + (Count > 1 ? ":" + ExcelAddress.Name(Row + RowCount - 1, Column + ColumnCount - 1) : "");
 
-        /// <summary>The cell at [row, column], counted from this range's top-left cell (1-based).</summary>
         public object this[object RowIndex, object ColumnIndex] =>
             new Range(Worksheet, Row + Convert.ToInt32(RowIndex) - 1, Column + Convert.ToInt32(ColumnIndex) - 1, 1, 1);
 
-        /// <summary>The table containing this range's top-left cell, or null.</summary>
         public ListObject ListObject => Worksheet.TableAt(Row, Column);
 
-        /// <summary>One cell's value, or a 1-based [rows, columns] array for several.</summary>
         public object Value
         {
             get => Read(cell => cell?.Formula ?? cell?.Value);
-            set => Write(value, v => Worksheet.SetCell(v.Item1, v.Item2, v.Item3, null));
+            set => Write((r, c) => Worksheet.SetCell(r, c, value, null));
         }
 
+        /// <summary>Text starting with = is stored as a formula (refused when malformed), other text as typed.</summary>
         public object Formula
         {
-            get => Read(cell => cell?.Formula ?? (cell == null ? string.Empty : Convert.ToString(cell.Value, CultureInfo.InvariantCulture)));
-            set => Write(value, v =>
+            get => Read(cell => cell?.Formula ?? Convert.ToString(cell?.Value, CultureInfo.InvariantCulture));
+            set
             {
-                if (v.Item3 is string text && text.StartsWith("="))
-                    Worksheet.SetCell(v.Item1, v.Item2, null, CheckFormula(text));
-                else
-                    Worksheet.SetCell(v.Item1, v.Item2, v.Item3 is string s ? Cell.Parse(s) : v.Item3, null);
-            });
+                string formula = value is string text && text.StartsWith("=") ? CheckFormula(text) : null;
+                object typed = formula != null ? null : value is string entry ? Cell.Parse(entry) : value;
+                Write((r, c) => Worksheet.SetCell(r, c, typed, formula));
+            }
         }
 
         public object FormulaLocal
@@ -247,13 +200,6 @@ namespace Microsoft.Office.Interop.Excel
 
         public object Activate() => Select();
 
-        public object ClearContents()
-        {
-            Worksheet.Clear(Row, Column, RowCount, ColumnCount);
-            Worksheet.Changed();
-            return true;
-        }
-
         private object Read(Func<Cell, object> read)
         {
             if (Count == 1)
@@ -265,13 +211,11 @@ namespace Microsoft.Office.Interop.Excel
             return values;
         }
 
-        private void Write(object value, Action<(int, int, object)> write)
+        private void Write(Action<int, int> write)
         {
-            var array = value as object[,];
-            for (int r = 0; r < RowCount; r++)
-                for (int c = 0; c < ColumnCount; c++)
-                    write((Row + r, Column + c, array == null ? value
-                        : array.GetValue(array.GetLowerBound(0) + r % array.GetLength(0), array.GetLowerBound(1) + c % array.GetLength(1))));
+            for (int r = Row; r < Row + RowCount; r++)
+                for (int c = Column; c < Column + ColumnCount; c++)
+                    write(r, c);
             Worksheet.Changed();
         }
 
@@ -300,10 +244,6 @@ namespace Microsoft.Office.Interop.Excel
         internal ListObjects(List<ListObject> tables) => this.tables = tables;
 
         public int Count => tables.Count;
-
-        public ListObject this[object index] => index is string name
-            ? tables.FirstOrDefault(t => string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase))
-            : tables[Convert.ToInt32(index) - 1];
 
         public IEnumerator GetEnumerator() => tables.ToList().GetEnumerator();
     }
@@ -366,7 +306,6 @@ namespace Microsoft.Office.Interop.Excel
 
         internal bool Deleted { get; private set; }
 
-        /// <summary>Removes the table and its cells.</summary>
         public void Delete()
         {
             sheet.Clear(Top, Left, BodyRows + 1, ColumnCount);
@@ -393,7 +332,7 @@ namespace Microsoft.Office.Interop.Excel
         }
     }
 
-    public class ListColumns : IEnumerable
+    public class ListColumns
     {
         private readonly ListObject table;
 
@@ -401,40 +340,16 @@ namespace Microsoft.Office.Interop.Excel
 
         public int Count => table.ColumnCount;
 
-        /// <summary>A column by 1-based index or by header text.</summary>
-        public ListColumn this[object Index]
-        {
-            get
-            {
-                int index = Index is string name
-                    ? this.Cast<ListColumn>().FirstOrDefault(c => string.Equals(c.Name, name, StringComparison.OrdinalIgnoreCase))?.Index ?? 0
-                    : Convert.ToInt32(Index);
-                if (index < 1 || index > Count)
-                    throw new COMException("The index is out of range.", ExcelError.Hresult);
-                return new ListColumn(table, index);
-            }
-        }
-
-        public IEnumerator GetEnumerator() => Enumerable.Range(1, Count).Select(i => new ListColumn(table, i)).GetEnumerator();
+        public ListColumn this[object Index] => Convert.ToInt32(Index) >= 1 && Convert.ToInt32(Index) <= Count
+            ? new ListColumn(table, Convert.ToInt32(Index)) : throw new COMException("The index is out of range.", ExcelError.Hresult);
     }
 
     public class ListColumn
     {
-        private readonly ListObject table;
+        internal ListColumn(ListObject table, int index) =>
+            DataBodyRange = new Range((Worksheet)table.Parent, table.Top + 1, table.Left + index - 1, table.BodyRows, 1);
 
-        internal ListColumn(ListObject table, int index)
-        {
-            this.table = table;
-            Index = index;
-        }
-
-        public int Index { get; }
-
-        public string Name => table.HeaderRowRange.Cells[1, Index] is Range header ? header.Text : null;
-
-        public Range Range => new Range((Worksheet)table.Parent, table.Top, table.Left + Index - 1, table.BodyRows + 1, 1);
-
-        public Range DataBodyRange => new Range((Worksheet)table.Parent, table.Top + 1, table.Left + Index - 1, table.BodyRows, 1);
+        public Range DataBodyRange { get; }
     }
 
     public class ListRows : IEnumerable
@@ -445,24 +360,14 @@ namespace Microsoft.Office.Interop.Excel
 
         public int Count => table.BodyRows;
 
-        public ListRow this[object Index] => new ListRow(table, Convert.ToInt32(Index));
-
         public IEnumerator GetEnumerator() => Enumerable.Range(1, Count).Select(i => new ListRow(table, i)).GetEnumerator();
     }
 
     public class ListRow
     {
-        private readonly ListObject table;
+        internal ListRow(ListObject table, int index) => Range = new Range((Worksheet)table.Parent, table.Top + index, table.Left, 1, table.ColumnCount);
 
-        internal ListRow(ListObject table, int index)
-        {
-            this.table = table;
-            Index = index;
-        }
-
-        public int Index { get; }
-
-        public Range Range => new Range((Worksheet)table.Parent, table.Top + Index, table.Left, 1, table.ColumnCount);
+        public Range Range { get; }
     }
 
     public class PivotTables : IEnumerable
@@ -474,10 +379,6 @@ namespace Microsoft.Office.Interop.Excel
 
         public int Count => pivots.Count;
 
-        public PivotTable Item(object Index) => Index is string name
-            ? pivots.FirstOrDefault(p => string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase))
-            : pivots[Convert.ToInt32(Index) - 1];
-
         /// <summary>Stand-in only: a pivot table on this sheet built on the named table of the workbook;
         /// when a destination cell is given, it shows the source's name and row count there.</summary>
         public PivotTable Add(string sourceTableName, Range destination = null)
@@ -487,7 +388,6 @@ namespace Microsoft.Office.Interop.Excel
                 ?? throw new ArgumentException($"No table named '{sourceTableName}'.", nameof(sourceTableName));
             var pivot = new PivotTable("PivotTable" + (pivots.Count + 1), source, destination);
             pivots.Add(pivot);
-            pivot.Read();
             return pivot;
         }
 
@@ -504,11 +404,11 @@ namespace Microsoft.Office.Interop.Excel
             Name = name;
             this.source = source;
             this.destination = destination;
+            Read();
         }
 
-        public string Name { get; set; }
+        public string Name { get; }
 
-        /// <summary>The source table's current name.</summary>
         public object SourceData => source.Name;
 
         /// <summary>Null: the stand-in's pivots are built on tables, not on a data model.</summary>
@@ -519,7 +419,6 @@ namespace Microsoft.Office.Interop.Excel
 
         public int SourceRowCount { get; private set; }
 
-        /// <summary>Reads the source table again.</summary>
         public bool RefreshTable()
         {
             Read();
@@ -527,7 +426,7 @@ namespace Microsoft.Office.Interop.Excel
             return true;
         }
 
-        internal void Read()
+        private void Read()
         {
             if (source.Deleted)
                 throw new COMException("Reference isn't valid.", ExcelError.Hresult);

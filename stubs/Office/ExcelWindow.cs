@@ -1,7 +1,7 @@
 // Stand-in for Excel's window (Windows Forms): the loaded ribbons' tabs above, the active sheet as
 // an editable grid below (clicking a cell makes it the active cell), the sheet tabs, a status bar
-// showing Application.StatusBar, and a few menus for what a user does in Excel itself (new, open,
-// save and close a workbook; rename or delete a table; insert a pivot table). Also InputBox's prompt.
+// showing Application.StatusBar, and menus for what a user does in Excel itself (new, open, save,
+// close a workbook; rename or delete a table; insert a pivot table). Also InputBox's prompt.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -19,15 +19,12 @@ namespace Office.StandIn
         private readonly TabControl ribbon = new TabControl { Dock = DockStyle.Top, Height = 142 };
         private readonly DataGridView grid = new DataGridView
         {
-            Dock = DockStyle.Fill, VirtualMode = true, AllowUserToAddRows = false, AllowUserToDeleteRows = false,
-            AllowUserToResizeRows = false, MultiSelect = false, SelectionMode = DataGridViewSelectionMode.CellSelect,
+            Dock = DockStyle.Fill, VirtualMode = true, AllowUserToAddRows = false, AllowUserToDeleteRows = false, MultiSelect = false,
             RowHeadersWidth = 64, BackgroundColor = SystemColors.Window,
         };
         private readonly ToolStrip sheetTabs = new ToolStrip { Dock = DockStyle.Bottom, GripStyle = ToolStripGripStyle.Hidden };
         private readonly ToolStripStatusLabel statusText = new ToolStripStatusLabel { Spring = true, TextAlign = ContentAlignment.MiddleLeft };
-        private readonly Font bold;
         private XL.Worksheet shown;
-        private string shownTabs;
         private bool syncing, pending;
 
         static ExcelWindow()
@@ -39,12 +36,10 @@ namespace Office.StandIn
         public ExcelWindow(XL.Application application, IEnumerable<RibbonBase> ribbons = null)
         {
             app = application;
-            Text = "Excel";
             Size = new Size(1100, 720);
             StartPosition = FormStartPosition.CenterScreen;
-            bold = new Font(grid.Font, FontStyle.Bold);
             grid.CellValueNeeded += (s, e) => e.Value = shown?.GetCell(e.RowIndex + 1, e.ColumnIndex + 1)?.Text;
-            grid.CellValuePushed += (s, e) => Do(() => ((XL.Range)shown.Cells[e.RowIndex + 1, e.ColumnIndex + 1]).Formula = Convert.ToString(e.Value));
+            grid.CellValuePushed += (s, e) => Do(() => CellAt(e.RowIndex, e.ColumnIndex).Formula = Convert.ToString(e.Value));
             // The user's click (or move with the keys) makes the active cell; the grid's own resets don't.
             grid.CellMouseDown += (s, e) => SelectCell(e.RowIndex, e.ColumnIndex);
             grid.KeyUp += (s, e) => SelectCell(grid.CurrentCell?.RowIndex ?? -1, grid.CurrentCell?.ColumnIndex ?? -1);
@@ -54,20 +49,11 @@ namespace Office.StandIn
                 TextFormatFlags.Right | TextFormatFlags.VerticalCenter);
             var status = new StatusStrip();
             status.Items.Add(statusText);
-            Controls.Add(grid);
-            Controls.Add(sheetTabs);
-            Controls.Add(ribbon);
-            Controls.Add(BuildMenu());
-            Controls.Add(status);
-            if (ribbons != null)
-                ShowRibbons(ribbons);
+            Controls.AddRange(new Control[] { grid, sheetTabs, ribbon, BuildMenu(), status });
+            ShowRibbons(ribbons ?? Enumerable.Empty<RibbonBase>());
             app.Changed += (s, e) => RefreshLater();
         }
 
-        /// <summary>Stand-in only: the grid showing the active sheet.</summary>
-        public DataGridView Grid => grid;
-
-        /// <summary>Shows the tabs of the loaded ribbons (AddInBase.Ribbons).</summary>
         public void ShowRibbons(IEnumerable<RibbonBase> ribbons)
         {
             foreach (var tab in ribbons.SelectMany(r => r.Tabs))
@@ -97,101 +83,87 @@ namespace Office.StandIn
             base.OnFormClosed(e);
         }
 
+        private XL.Range CellAt(int rowIndex, int columnIndex) => (XL.Range)shown.Cells[rowIndex + 1, columnIndex + 1];
+
         private void SelectCell(int rowIndex, int columnIndex)
         {
             if (!syncing && shown != null && rowIndex >= 0 && columnIndex >= 0
                 && (shown.SelectedRow != rowIndex + 1 || shown.SelectedColumn != columnIndex + 1 || shown != app.ActiveSheet))
-                ((XL.Range)shown.Cells[rowIndex + 1, columnIndex + 1]).Select();
+                CellAt(rowIndex, columnIndex).Select();
         }
 
         private void RefreshLater()
         {
-            if (pending || !IsHandleCreated || IsDisposed)
-                return;
-            pending = true;
-            BeginInvoke((Action)RefreshView);
+            if (!pending && IsHandleCreated && !IsDisposed)
+            {
+                pending = true;
+                BeginInvoke((Action)RefreshView);
+            }
         }
 
-        /// <summary>Shows the active workbook's active sheet, its active cell and the status bar.</summary>
         private void RefreshView()
         {
             pending = false;
+            syncing = true;
             var workbook = app.ActiveWorkbook;
-            var sheet = app.ActiveSheet as XL.Worksheet;
+            shown = app.ActiveSheet as XL.Worksheet;
             Text = (workbook == null ? string.Empty : workbook.Name + " - ") + "Excel (stand-in)";
             statusText.Text = app.StatusBar as string ?? "Ready";
-            syncing = true;
-            try
+            int columns = shown == null ? 0 : Math.Max(26, shown.UsedColumns + 4);
+            int rows = shown == null ? 0 : Math.Max(100, shown.UsedRows + 40);
+            if (grid.ColumnCount != columns)
             {
-                shown = sheet;
-                int columns = sheet == null ? 0 : Math.Max(26, sheet.UsedColumns + 4);
-                int rows = sheet == null ? 0 : Math.Max(100, sheet.UsedRows + 40);
-                if (grid.ColumnCount != columns)
+                grid.RowCount = 0;
+                grid.ColumnCount = columns;
+                foreach (DataGridViewColumn column in grid.Columns)
                 {
-                    grid.RowCount = 0;
-                    grid.ColumnCount = columns;
-                    foreach (DataGridViewColumn column in grid.Columns)
-                    {
-                        column.HeaderText = XL.ExcelAddress.ColumnName(column.Index + 1);
-                        column.SortMode = DataGridViewColumnSortMode.NotSortable;
-                    }
+                    column.HeaderText = XL.ExcelAddress.ColumnName(column.Index + 1);
+                    column.SortMode = DataGridViewColumnSortMode.NotSortable;
                 }
-                if (grid.RowCount != rows)
-                    grid.RowCount = rows;
-                if (sheet != null && sheet.SelectedRow <= rows && sheet.SelectedColumn <= columns && !grid.IsCurrentCellInEditMode
-                    && (grid.CurrentCell?.RowIndex != sheet.SelectedRow - 1 || grid.CurrentCell?.ColumnIndex != sheet.SelectedColumn - 1))
-                    grid.CurrentCell = grid[sheet.SelectedColumn - 1, sheet.SelectedRow - 1];
-                grid.Invalidate();
-                ShowSheetTabs(workbook);
             }
-            finally
-            {
-                syncing = false;
-            }
+            grid.RowCount = rows;
+            if (shown != null && shown.SelectedRow <= rows && shown.SelectedColumn <= columns && !grid.IsCurrentCellInEditMode
+                && (grid.CurrentCell?.RowIndex != shown.SelectedRow - 1 || grid.CurrentCell?.ColumnIndex != shown.SelectedColumn - 1))
+                grid.CurrentCell = grid[shown.SelectedColumn - 1, shown.SelectedRow - 1];
+            grid.Invalidate();
+            sheetTabs.Items.Clear();
+            foreach (XL.Worksheet sheet in (System.Collections.IEnumerable)workbook?.Worksheets ?? new object[0])
+                sheetTabs.Items.Add(new ToolStripButton(sheet.Name, null, (s, e) => sheet.Activate()) { Checked = sheet == shown });
+            if (workbook != null)
+                sheetTabs.Items.Add(new ToolStripButton("+", null, (s, e) => workbook.Worksheets.Add()) { ToolTipText = "New sheet" });
+            syncing = false;
         }
 
         private void FormatCell(object sender, DataGridViewCellFormattingEventArgs e)
         {
             var cell = shown?.GetCell(e.RowIndex + 1, e.ColumnIndex + 1);
-            if (cell != null && cell.Formula == null && (cell.Value is double || cell.Value is DateTime))
+            if (cell?.Formula == null && (cell?.Value is double || cell?.Value is DateTime))
                 e.CellStyle.Alignment = DataGridViewContentAlignment.MiddleRight;
             var table = shown?.TableAt(e.RowIndex + 1, e.ColumnIndex + 1);
-            if (table == null)
-                return;
-            bool header = table.Top == e.RowIndex + 1;
-            e.CellStyle.BackColor = header ? Color.SteelBlue : (e.RowIndex - table.Top) % 2 == 0 ? Color.AliceBlue : Color.White;
-            e.CellStyle.ForeColor = header ? Color.White : SystemColors.ControlText;
-            if (header)
-                e.CellStyle.Font = bold;
-        }
-
-        private void ShowSheetTabs(XL.Workbook workbook)
-        {
-            var sheets = workbook?.Worksheets.Cast<XL.Worksheet>().ToList() ?? new List<XL.Worksheet>();
-            var key = string.Join("/", sheets.Select(s => s.Name + (s == workbook.ActiveSheet ? "*" : "")));
-            if (key == shownTabs)
-                return;
-            shownTabs = key;
-            sheetTabs.Items.Clear();
-            foreach (var sheet in sheets)
-                sheetTabs.Items.Add(new ToolStripButton(sheet.Name, null, (s, e) => sheet.Activate()) { Checked = sheet == workbook.ActiveSheet });
-            if (workbook != null)
-                sheetTabs.Items.Add(new ToolStripButton("+", null, (s, e) => workbook.Worksheets.Add()) { ToolTipText = "New sheet" });
+            if (table != null && table.Top == e.RowIndex + 1)
+            {
+                e.CellStyle.BackColor = Color.SteelBlue;
+                e.CellStyle.ForeColor = Color.White;
+            }
+            else if (table != null && (e.RowIndex - table.Top) % 2 == 0)
+                e.CellStyle.BackColor = Color.AliceBlue;
         }
 
         private MenuStrip BuildMenu()
         {
-            var file = new ToolStripMenuItem("File");
             var open = new ToolStripMenuItem("Open");
             open.DropDownItems.Add("-");
-            open.DropDownOpening += (s, e) => Fill(open, app.Workbooks.ClosedNames, name => app.Workbooks.Open(name));
+            open.DropDownOpening += (s, e) =>
+            {
+                open.DropDownItems.Clear();
+                foreach (var name in app.Workbooks.Cast<XL.Workbook>().Select(w => w.Name).Concat(app.Workbooks.ClosedNames))
+                    open.DropDownItems.Add(name, null, (s2, e2) => Do(() => app.Workbooks.Open(name)));
+            };
+            var file = new ToolStripMenuItem("File");
             file.DropDownItems.Add("New", null, (s, e) => Do(() => app.Workbooks.Add()));
             file.DropDownItems.Add(open);
             file.DropDownItems.Add("Save", null, (s, e) => Do(() => app.ActiveWorkbook?.Save()));
             file.DropDownItems.Add("Close", null, (s, e) => Do(() => app.ActiveWorkbook?.Close()));
-            var window = new ToolStripMenuItem("Window");
-            window.DropDownItems.Add("-");
-            window.DropDownOpening += (s, e) => Fill(window, app.Workbooks.Cast<XL.Workbook>().Select(w => w.Name), name => app.Workbooks[name].Activate());
             var table = new ToolStripMenuItem("Table");
             table.DropDownItems.Add("Rename...", null, (s, e) => Do(() =>
             {
@@ -208,21 +180,11 @@ namespace Office.StandIn
                 ((XL.PivotTables)sheet.PivotTables()).Add(source.Name, (XL.Range)sheet.Cells[1, 1]);
             }));
             var menu = new MenuStrip();
-            menu.Items.AddRange(new ToolStripItem[] { file, window, table });
+            menu.Items.AddRange(new ToolStripItem[] { file, table });
             return menu;
         }
 
-        private XL.ListObject SelectedTable() =>
-            app.ActiveCell?.ListObject ?? throw new InvalidOperationException("Select a cell in a table first.");
-
-        private void Fill(ToolStripMenuItem menu, IEnumerable<string> names, Action<string> action)
-        {
-            menu.DropDownItems.Clear();
-            foreach (var name in names)
-                menu.DropDownItems.Add(name, null, (s, e) => Do(() => action(name)));
-            if (menu.DropDownItems.Count == 0)
-                menu.DropDownItems.Add(new ToolStripMenuItem("(none)") { Enabled = false });
-        }
+        private XL.ListObject SelectedTable() => app.ActiveCell?.ListObject ?? throw new InvalidOperationException("Select a cell in a table first.");
 
         private void Do(Action action)
         {
@@ -237,7 +199,7 @@ namespace Office.StandIn
         }
     }
 
-    /// <summary>Excel's InputBox prompt: the typed text on OK.</summary>
+    /// <summary>Excel's InputBox prompt. Stand-in only: Input and OkButton, for tests.</summary>
     public class InputBoxForm : Form
     {
         public InputBoxForm(string prompt, string title, string text)
@@ -255,7 +217,6 @@ namespace Office.StandIn
             CancelButton = cancel;
         }
 
-        /// <summary>Stand-in only: the text box and the OK button, for tests.</summary>
         public TextBox Input { get; }
 
         public Button OkButton { get; }

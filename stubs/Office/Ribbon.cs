@@ -3,7 +3,6 @@
 // that the stand-in Excel window shows. As in Office, an exception thrown by a ribbon handler is
 // traced and does not end the program. PerformClick and Select act as a user's click or pick.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -33,20 +32,12 @@ namespace Microsoft.Office.Tools.Ribbon
     public class RibbonControlId
     {
         public RibbonControlIdType ControlIdType { get; set; }
-
-        public string OfficeId { get; set; }
     }
 
-    /// <summary>Where Office places a control next to a built-in one (the stand-in keeps item order).</summary>
+    /// <summary>Where Office places a control next to a built-in one (the stand-in keeps the item order).</summary>
     public sealed class RibbonPosition
     {
-        internal RibbonPosition(string relation, string officeId)
-        {
-            Relation = relation;
-            OfficeId = officeId;
-        }
-
-        public string Relation { get; }
+        internal RibbonPosition(string officeId) => OfficeId = officeId;
 
         public string OfficeId { get; }
     }
@@ -55,9 +46,7 @@ namespace Microsoft.Office.Tools.Ribbon
     {
         internal RibbonPositionBuilder() { }
 
-        public RibbonPosition AfterOfficeId(string officeId) => new RibbonPosition("After", officeId);
-
-        public RibbonPosition BeforeOfficeId(string officeId) => new RibbonPosition("Before", officeId);
+        public RibbonPosition AfterOfficeId(string officeId) => new RibbonPosition(officeId);
     }
 
     public interface IRibbonExtension { }
@@ -81,18 +70,14 @@ namespace Microsoft.Office.Tools.Ribbon
         public RibbonDropDownItem CreateRibbonDropDownItem() => new RibbonDropDownItem();
     }
 
-    /// <summary>The add-in's ribbons (Globals.Ribbons): each one as created by the add-in base.</summary>
-    public abstract class RibbonCollectionBase : IEnumerable<RibbonBase>
+    public abstract class RibbonCollectionBase
     {
         private readonly RibbonFactory factory;
 
         protected RibbonCollectionBase(RibbonFactory factory) => this.factory = factory;
 
+        /// <summary>The ribbon of that type, as the add-in base created it.</summary>
         protected T GetRibbon<T>() where T : RibbonBase => factory.Ribbons.OfType<T>().FirstOrDefault();
-
-        public IEnumerator<RibbonBase> GetEnumerator() => factory.Ribbons.GetEnumerator();
-
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     public abstract class RibbonBase : Component, IRibbonExtension
@@ -157,7 +142,6 @@ namespace Microsoft.Office.Tools.Ribbon
     {
         private readonly TabPage page = new TabPage();
         private readonly FlowLayoutPanel flow = new FlowLayoutPanel { Dock = DockStyle.Fill, WrapContents = false };
-        private string label;
 
         internal RibbonTab()
         {
@@ -169,11 +153,7 @@ namespace Microsoft.Office.Tools.Ribbon
             page.Controls.Add(flow);
         }
 
-        public string Label
-        {
-            get => label;
-            set => page.Text = label = value;
-        }
+        public string Label { get => page.Text; set => page.Text = value; }
 
         public RibbonControlId ControlId { get; } = new RibbonControlId();
 
@@ -186,7 +166,6 @@ namespace Microsoft.Office.Tools.Ribbon
     {
         private readonly GroupBox box = new GroupBox { Height = 108, Margin = new Padding(2, 2, 2, 0) };
         private readonly FlowLayoutPanel flow = new FlowLayoutPanel { Dock = DockStyle.Fill, WrapContents = false };
-        private string label;
 
         internal RibbonGroup()
         {
@@ -194,15 +173,7 @@ namespace Microsoft.Office.Tools.Ribbon
             box.Controls.Add(flow);
         }
 
-        public string Label
-        {
-            get => label;
-            set
-            {
-                box.Text = label = value;
-                Fit();
-            }
-        }
+        public string Label { get => box.Text; set { box.Text = value; Fit(); } }
 
         public IList<RibbonControl> Items { get; }
 
@@ -218,17 +189,10 @@ namespace Microsoft.Office.Tools.Ribbon
             {
                 item.Owner = this;
                 if (item.IsLarge)
-                {
-                    flow.Controls.Add(item.Host);
                     column = null;
-                    continue;
-                }
-                if (column == null || column.Controls.Count == 3)
-                {
-                    column = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, WrapContents = false, AutoSize = true, Margin = Padding.Empty };
-                    flow.Controls.Add(column);
-                }
-                column.Controls.Add(item.Host);
+                else if (column == null || column.Controls.Count == 3)
+                    flow.Controls.Add(column = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, WrapContents = false, AutoSize = true, Margin = Padding.Empty });
+                (column ?? (Control)flow).Controls.Add(item.Host);
             }
             old.ForEach(panel => panel.Dispose());
             Fit();
@@ -237,39 +201,21 @@ namespace Microsoft.Office.Tools.Ribbon
         internal void Fit()
         {
             int content = flow.Controls.Cast<Control>().Sum(c => c.GetPreferredSize(Size.Empty).Width + c.Margin.Horizontal);
-            box.Width = Math.Max(content + 12, TextRenderer.MeasureText(label ?? string.Empty, box.Font).Width + 16);
+            box.Width = Math.Max(content + 12, TextRenderer.MeasureText(box.Text, box.Font).Width + 16);
         }
     }
 
     public abstract class RibbonControl : RibbonComponent
     {
         private bool enabled = true;
-        private string label, screenTip, superTip;
+        private string label, screenTip;
         internal RibbonGroup Owner;
 
-        public bool Enabled
-        {
-            get => enabled;
-            set => Changed(enabled = value);
-        }
+        public bool Enabled { get => enabled; set { enabled = value; Changed(); } }
 
-        public string Label
-        {
-            get => label;
-            set => Changed(label = value);
-        }
+        public string Label { get => label; set { label = value; Changed(); } }
 
-        public string ScreenTip
-        {
-            get => screenTip;
-            set => Changed(screenTip = value);
-        }
-
-        public string SuperTip
-        {
-            get => superTip;
-            set => Changed(superTip = value);
-        }
+        public string ScreenTip { get => screenTip; set { screenTip = value; Changed(); } }
 
         /// <summary>Stand-in only: the Windows Forms control a user clicks (Button, ComboBox).</summary>
         public abstract Control WinFormsControl { get; }
@@ -280,12 +226,11 @@ namespace Microsoft.Office.Tools.Ribbon
 
         internal abstract void Apply();
 
-        internal void Changed<T>(T _)
+        internal void Changed()
         {
             Apply();
             WinFormsControl.Enabled = enabled;
-            Tips.SetToolTip(WinFormsControl, string.Join(Environment.NewLine,
-                new[] { screenTip ?? label, superTip }.Where(s => !string.IsNullOrEmpty(s))));
+            Tips.SetToolTip(WinFormsControl, screenTip ?? label);
             Owner?.Fit();
         }
     }
@@ -301,37 +246,16 @@ namespace Microsoft.Office.Tools.Ribbon
         {
             button.FlatAppearance.BorderColor = Color.Silver;
             button.Click += (s, e) => PerformClick();
-            Changed(0);
+            Changed();
         }
 
-        public RibbonControlSize ControlSize
-        {
-            get => controlSize;
-            set
-            {
-                controlSize = value;
-                Changed(0);
-                Owner?.Relayout();
-            }
-        }
+        public RibbonControlSize ControlSize { get => controlSize; set { controlSize = value; Changed(); Owner?.Relayout(); } }
 
-        public Image Image
-        {
-            get => image;
-            set => Changed(image = value);
-        }
+        public Image Image { get => image; set { image = value; Changed(); } }
 
-        public bool ShowImage
-        {
-            get => showImage;
-            set => Changed(showImage = value);
-        }
+        public bool ShowImage { get => showImage; set { showImage = value; Changed(); } }
 
-        public bool ShowLabel
-        {
-            get => showLabel;
-            set => Changed(showLabel = value);
-        }
+        public bool ShowLabel { get => showLabel; set { showLabel = value; Changed(); } }
 
         public RibbonPosition Position { get; set; }
 
@@ -352,7 +276,7 @@ namespace Microsoft.Office.Tools.Ribbon
         internal override void Apply()
         {
             int side = IsLarge ? 32 : 16;
-            if (showImage && image != null && (shown == null || shown.Width != side || shown.Tag != image))
+            if (image != null && (shown == null || shown.Width != side || shown.Tag != image))
                 shown = new Bitmap(image, side, side) { Tag = image };
             button.Image = showImage && image != null ? shown : null;
             button.Text = showLabel ? Label : string.Empty;
@@ -369,18 +293,18 @@ namespace Microsoft.Office.Tools.Ribbon
         private readonly FlowLayoutPanel host = new FlowLayoutPanel { AutoSize = true, WrapContents = false, Margin = new Padding(1) };
         private RibbonDropDownItem selected;
         private Image image;
-        private bool showImage, showLabel = true, syncing;
+        private bool showImage, syncing;
 
         internal RibbonDropDown()
         {
-            Items = new RibbonList<RibbonDropDownItem>(() => Sync());
+            Items = new RibbonList<RibbonDropDownItem>(() => Sync(false));
             host.Controls.AddRange(new Control[] { picture, caption, combo });
             combo.SelectedIndexChanged += (s, e) =>
             {
                 if (!syncing && combo.SelectedItem != selected)
                     Select(combo.SelectedItem as RibbonDropDownItem);
             };
-            Changed(0);
+            Changed();
         }
 
         public IList<RibbonDropDownItem> Items { get; }
@@ -394,27 +318,13 @@ namespace Microsoft.Office.Tools.Ribbon
                 if (value != null && !Items.Contains(value))
                     throw new ArgumentException("The item is not in this drop-down.", nameof(value));
                 selected = value;
-                Sync();
+                Sync(false);
             }
         }
 
-        public Image Image
-        {
-            get => image;
-            set => Changed(image = value);
-        }
+        public Image Image { get => image; set { image = value; Changed(); } }
 
-        public bool ShowImage
-        {
-            get => showImage;
-            set => Changed(showImage = value);
-        }
-
-        public bool ShowLabel
-        {
-            get => showLabel;
-            set => Changed(showLabel = value);
-        }
+        public bool ShowImage { get => showImage; set { showImage = value; Changed(); } }
 
         public bool ShowItemImage { get; set; }
 
@@ -433,31 +343,20 @@ namespace Microsoft.Office.Tools.Ribbon
             Safely("SelectionChanged of " + Name, () => SelectionChanged?.Invoke(this, new RibbonControlEventArgs(this)));
         }
 
-        /// <summary>Shows the items and the selection in the combo box (rebuilt when they changed).</summary>
-        internal void Sync(bool labelsChanged = false)
+        internal void Sync(bool labelsChanged)
         {
+            syncing = true;
             foreach (var item in Items)
                 item.Owner = this;
-            if (selected != null && !Items.Contains(selected))
-                selected = null;
-            syncing = true;
-            try
+            selected = Items.Contains(selected) ? selected : null;
+            if (labelsChanged || !combo.Items.Cast<object>().SequenceEqual(Items))
             {
-                if (labelsChanged || !combo.Items.Cast<object>().SequenceEqual(Items))
-                {
-                    combo.BeginUpdate();
-                    combo.Items.Clear();
-                    combo.Items.AddRange(Items.Cast<object>().ToArray());
-                    combo.EndUpdate();
-                }
-                int index = selected == null ? -1 : Items.IndexOf(selected);
-                if (combo.SelectedIndex != index)
-                    combo.SelectedIndex = index;
+                combo.Items.Clear();
+                combo.Items.AddRange(Items.ToArray());
             }
-            finally
-            {
-                syncing = false;
-            }
+            if (combo.SelectedIndex != Items.IndexOf(selected))
+                combo.SelectedIndex = Items.IndexOf(selected);
+            syncing = false;
         }
 
         internal override void Apply()
@@ -465,7 +364,6 @@ namespace Microsoft.Office.Tools.Ribbon
             picture.Image = image;
             picture.Visible = showImage && image != null;
             caption.Text = Label;
-            caption.Visible = showLabel && !string.IsNullOrEmpty(Label);
             caption.Enabled = Enabled;
         }
     }
@@ -477,22 +375,13 @@ namespace Microsoft.Office.Tools.Ribbon
 
         internal RibbonDropDownItem() { }
 
-        public string Label
-        {
-            get => label;
-            set
-            {
-                label = value;
-                Owner?.Sync(true);
-            }
-        }
+        public string Label { get => label; set { label = value; Owner?.Sync(true); } }
 
         public string ScreenTip { get; set; }
 
         public override string ToString() => label ?? string.Empty;
     }
 
-    /// <summary>A list that tells its owner when it changes.</summary>
     internal sealed class RibbonList<T> : Collection<T>
     {
         private readonly Action changed;
@@ -502,12 +391,6 @@ namespace Microsoft.Office.Tools.Ribbon
         protected override void InsertItem(int index, T item)
         {
             base.InsertItem(index, item);
-            changed?.Invoke();
-        }
-
-        protected override void SetItem(int index, T item)
-        {
-            base.SetItem(index, item);
             changed?.Invoke();
         }
 

@@ -5,9 +5,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Diagnostics;
 using System.Linq;
-using System.Reflection;
 using Microsoft.Office.Tools.Excel;
 using Microsoft.Office.Tools.Ribbon;
 using XL = Microsoft.Office.Interop.Excel;
@@ -34,15 +32,10 @@ namespace Microsoft.Office.Tools
     public interface ICachedDataHost
     {
         bool IsCacheInitialized { get; }
-
         void FillCachedData(object host);
-
         void StartCaching(object host, string memberName);
-
         void StopCaching(object host, string memberName);
-
         bool IsCached(object host, string memberName);
-
         bool NeedsFill(object host, string memberName);
     }
 
@@ -87,20 +80,9 @@ namespace Microsoft.Office.Tools
         protected virtual void OnShutdown() => Shutdown?.Invoke(this, EventArgs.Empty);
 
         /// <summary>Creates one of each non-abstract RibbonBase class of the add-in's assembly.</summary>
-        protected virtual IRibbonExtension[] CreateRibbonObjects()
-        {
-            Type[] types;
-            try
-            {
-                types = GetType().Assembly.GetTypes();
-            }
-            catch (ReflectionTypeLoadException ex)
-            {
-                types = ex.Types.Where(t => t != null).ToArray();
-            }
-            return types.Where(t => typeof(RibbonBase).IsAssignableFrom(t) && !t.IsAbstract)
-                .Select(t => (IRibbonExtension)Activator.CreateInstance(t, true)).ToArray();
-        }
+        protected virtual IRibbonExtension[] CreateRibbonObjects() => GetType().Assembly.GetTypes()
+            .Where(t => typeof(RibbonBase).IsAssignableFrom(t) && !t.IsAbstract)
+            .Select(t => (IRibbonExtension)Activator.CreateInstance(t, true)).ToArray();
 
         internal void Start()
         {
@@ -120,21 +102,18 @@ namespace Microsoft.Office.Tools
         }
     }
 
-    public sealed class CustomTaskPaneCollection : IDisposable
+    /// <summary>VSTO's task panes and smart tags: the add-in only initializes and disposes them.</summary>
+    public sealed class CustomTaskPaneCollection : ISupportInitialize, IDisposable
     {
         public void BeginInit() { }
-
         public void EndInit() { }
-
         public void Dispose() { }
     }
 
-    public sealed class SmartTagCollection : IDisposable
+    public sealed class SmartTagCollection : ISupportInitialize, IDisposable
     {
         public void BeginInit() { }
-
         public void EndInit() { }
-
         public void Dispose() { }
     }
 }
@@ -157,14 +136,12 @@ namespace Microsoft.Office.Tools.Excel
         public SmartTagCollection CreateSmartTagCollection(IServiceProvider serviceProvider, object hostItemProvider, string primaryCookie, string identifier, object containerComponent) =>
             new SmartTagCollection();
 
-        /// <summary>VSTO's host object of a native worksheet (always the same one).</summary>
         public Worksheet GetVstoObject(XL._Worksheet worksheet)
         {
             var native = (XL.Worksheet)worksheet;
             return (Worksheet)(native.Vsto ?? (native.Vsto = new Worksheet(native)));
         }
 
-        /// <summary>VSTO's host control of a native table (always the same one).</summary>
         public ListObject GetVstoObject(XL.ListObject listObject) =>
             (ListObject)(listObject.Vsto ?? (listObject.Vsto = new ListObject(listObject)));
     }
@@ -182,8 +159,6 @@ namespace Microsoft.Office.Tools.Excel
         public ControlCollection Controls { get; }
 
         public XL.ListObjects ListObjects => InnerObject.ListObjects;
-
-        public string Name => InnerObject.Name;
     }
 
     public class ControlCollection
@@ -215,23 +190,14 @@ namespace Microsoft.Office.Tools.Excel
 
         public bool AutoSetDataBoundColumnHeaders { get; set; }
 
-        public object DataSource
-        {
-            get => dataSource;
-            set => SetDataBinding(value);
-        }
+        public object DataSource { get => dataSource; set => SetDataBinding(value); }
 
-        public string Name
-        {
-            get => InnerObject.Name;
-            set => InnerObject.Name = value;
-        }
+        public string Name { get => InnerObject.Name; set => InnerObject.Name = value; }
 
         public XL.ListColumns ListColumns => InnerObject.ListColumns;
 
         public XL.ListRows ListRows => InnerObject.ListRows;
 
-        /// <summary>Binds to the source and writes its rows, replacing the table's old rows.</summary>
         public void SetDataBinding(object dataSource)
         {
             Disconnect();
@@ -266,13 +232,7 @@ namespace Microsoft.Office.Tools.Excel
             var oldHeaders = InnerObject.HeaderRowRange;
             var headers = columns.Select((p, i) => AutoSetDataBoundColumnHeaders ? p.DisplayName
                 : i < InnerObject.ColumnCount ? ((XL.Range)oldHeaders[1, i + 1]).Text : "Column" + (i + 1)).ToList();
-            var rows = new List<object[]>(list.Count);
-            for (int i = 0; i < list.Count; i++)
-            {
-                var item = list[i];
-                rows.Add(columns.Select(p => p.GetValue(item)).ToArray());
-            }
-            Trace.WriteLine($"Table {Name}: bound {rows.Count} rows of {columns.Count} columns.");
+            var rows = Enumerable.Range(0, list.Count).Select(i => list[i]).Select(item => columns.Select(p => p.GetValue(item)).ToArray()).ToList();
             InnerObject.Fill(headers, rows);
         }
     }

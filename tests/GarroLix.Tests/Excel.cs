@@ -79,8 +79,15 @@ namespace GarroLix.Tests
                 }
                 Thread.Sleep(100);
             }
-            throw new TimeoutException("no " + typeof(T).Name + " was shown");
+            throw new TimeoutException("no " + typeof(T).Name + " was shown; open: " + OpenForms());
         }
+
+        private static string OpenForms() => Ui(() => string.Join(", ",
+            Application.OpenForms.OfType<Form>().Select(f => f.GetType().Name + " '" + f.Text + "' " + MessageText(f))));
+
+        /// <summary>The text of a message box (Mono's MessageBoxForm keeps it in a field).</summary>
+        public static string MessageText(Form messageBox) =>
+            messageBox.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(messageBox) as string;
 
         /// <summary>Waits until the condition, read on the UI thread, holds.</summary>
         public static void WaitUntil(Func<bool> condition, int seconds = 120)
@@ -88,7 +95,7 @@ namespace GarroLix.Tests
             var until = DateTime.Now.AddSeconds(seconds);
             while (!Ui(condition))
             {
-                Assert.True(DateTime.Now < until, "timed out");
+                Assert.True(DateTime.Now < until, "timed out; open: " + OpenForms());
                 Thread.Sleep(100);
             }
         }
