@@ -133,6 +133,7 @@ def identity(path, form):
 
 def hr(method, segs, q, body):  # /api|app/{subscription key}/...
     sub, r = find_sub(segs[1] + '/' + segs[2]), segs[3:]
+    if sub['hr'].get('denied'): raise Err(403, 'The user may not read the subscription %s.' % sub['key'])
     h, ver, low = sub['hr'], {'Version': sub['hr']['api']}, '/'.join([method] + segs[:1] + segs[3:]).lower()
     if low == 'get/api/corepatterns/companies/odata':
         items, n = odata([dict(c, id=str(uuid.uuid5(uuid.NAMESPACE_URL, sub['_key'] + c['companyKey']))) for c in h['companies']], q)

@@ -66,6 +66,41 @@ namespace GarroLix.Tests
         /// <summary>Clicks as a user does: the click runs on the UI thread while the test goes on.</summary>
         public static void Click(Microsoft.Office.Tools.Ribbon.RibbonButton button) => Window.BeginInvoke(new Action(button.PerformClick));
 
+        /// <summary>Picks a drop-down item by its label as a user does.</summary>
+        public static void Pick(Microsoft.Office.Tools.Ribbon.RibbonDropDown dropDown, string label) =>
+            Window.BeginInvoke(new Action(() => dropDown.Select(dropDown.Items.First(i => i.Label == label))));
+
+        /// <summary>Logs in with the Login button (device flow or saved token) and waits for the companies;
+        /// disposing it logs out.</summary>
+        public static IDisposable LogIn()
+        {
+            Click(Ribbon.btnLogin);
+            WaitUntil(() => Ribbon.ddCompanies.Items.Count > 1);
+            return new LogOut();
+        }
+
+        private sealed class LogOut : IDisposable
+        {
+            public void Dispose() => Ui(() =>
+            {
+                if (Ribbon.btnLogout.Enabled)
+                {
+                    Ribbon.btnLogout.PerformClick();
+                }
+            });
+        }
+
+        /// <summary>Waits for a message box, closes it as its OK button does and returns its text.</summary>
+        public static string AnswerMessage()
+        {
+            var box = WaitFor<Form>(f => f.GetType().Name == "MessageBoxForm");
+            return Ui(() =>
+            {
+                box.DialogResult = DialogResult.OK;
+                return MessageText(box);
+            });
+        }
+
         /// <summary>Waits for an open form of type T (a dialog or a message box) and returns it.</summary>
         public static T WaitFor<T>(Func<T, bool> match = null, int seconds = 60) where T : Form
         {
