@@ -66,6 +66,21 @@ namespace GarroLix.Tests
         /// <summary>Clicks as a user does: the click runs on the UI thread while the test goes on.</summary>
         public static void Click(Microsoft.Office.Tools.Ribbon.RibbonButton button) => Window.BeginInvoke(new Action(button.PerformClick));
 
+        /// <summary>Adds a sheet to the active workbook and makes it the active one.</summary>
+        public static XL.Worksheet NewSheet() => Ui(() =>
+        {
+            var sheet = (XL.Worksheet)App.ActiveWorkbook.Worksheets.Add();
+            sheet.Activate();
+            return sheet;
+        });
+
+        public static XL.Range Cell(int row, int column) => (XL.Range)((XL.Worksheet)App.ActiveSheet).Cells[row, column];
+
+        public static T Find<T>(Control parent, string name) where T : Control => (T)parent.Controls.Find(name, true).Single();
+
+        /// <summary>Clicks a button of a dialog.</summary>
+        public static void Press(Form form, string button) => Window.BeginInvoke(new Action(() => Find<Button>(form, button).PerformClick()));
+
         /// <summary>Picks a drop-down item by its label as a user does.</summary>
         public static void Pick(Microsoft.Office.Tools.Ribbon.RibbonDropDown dropDown, string label) =>
             Window.BeginInvoke(new Action(() => dropDown.Select(dropDown.Items.First(i => i.Label == label))));
