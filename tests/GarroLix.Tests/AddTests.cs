@@ -7,6 +7,7 @@ using GarroLix.Contracts;
 using GarroLix.Forms;
 using GarroLix.Properties;
 using GarroLix.QueryParameterEdit;
+using Office.StandIn;
 using GarroLix.Utilities;
 using Xunit;
 using XL = Microsoft.Office.Interop.Excel;
@@ -231,6 +232,88 @@ namespace GarroLix.Tests
             Excel.WaitUntil(() => result == DialogResult.Cancel);
             Assert.Same(original, instance.Columns);
             Assert.Equal(new[] { "A", "B" }, instance.Columns.Select(c => c.Caption));
+        }
+    
+        [Fact]
+        public void A_formula_parameter_takes_the_reference_typed_in_Excels_input_box()
+        {
+            using (Excel.LogIn())
+            {
+                var sheet = Excel.NewSheet();
+                Excel.Ui(() => Excel.Cell(1, 1).Value = 5000);
+                var dialog = Add(3, 1, "Employees");
+                var salary = ParameterControls(dialog).Single(c => c.ParameterInstance.Name == "MinSalary");
+                var link = Excel.Ui(() =>
+                {
+                    salary.ValueType = ParamValueType.Formula;
+                    return Excel.Find<LinkLabel>(salary, "labelEmptyReference");
+                });
+                Excel.Ui(() => Excel.Window.BeginInvoke(new Action(() => typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) }))));
+                var box = Excel.WaitFor<InputBoxForm>();
+                Excel.Ui(() =>
+                {
+                    box.Input.Text = "A1";
+                    box.OkButton.PerformClick();
+                });
+                Excel.WaitUntil(() => salary.Formula == "A1");
+                Excel.Press(dialog, "btnOK");
+                Excel.WaitUntil(() => sheet.ListObjects.Count == 1);
+
+                var (table, definition) = Table(sheet);
+                var parameter = definition.Parameters.Single(p => p.Name == "MinSalary");
+                Assert.Equal((ParamValueType.Formula, "A1"), (parameter.ValueType, parameter.Formula));
+                var salaries = Column(table, definition.Columns.Where(c => c.IsVisible).ToList().FindIndex(c => c.Name == "Salary") + 1);
+                Assert.NotEmpty(salaries);
+                Assert.All(salaries, v => Assert.True(Convert.ToDouble(v) >= 5000));
+            }
+        }
+
+        [Fact]
+        public void All_companies_are_read_in_turn_and_merged_on_the_list_route()
+        {
+            using (Excel.LogIn())
+            {
+                Excel.Pick(Ribbon.cmbSubscriptions, "Zeta Industries HR");
+                Excel.WaitUntil(() => Excel.AddIn.Context.SelectedSubscription?.Description == "Zeta Industries HR" && Ribbon.ddCompanies.Items.Count > 1);
+                Excel.Pick(Ribbon.ddCompanies, "<All>");
+                Excel.WaitUntil(() => Excel.AddIn.Context.SelectedCompany?.IsAllCompany == true);
+                var sheet = Excel.NewSheet();
+                Excel.Press(Add(1, 1, "Employees"), "btnOK");
+                Excel.WaitUntil(() => sheet.ListObjects.Count == 1, 300);
+
+                var (table, definition) = Table(sheet);
+                var companies = Column(table, definition.Columns.Where(c => c.IsVisible).ToList().FindIndex(c => c.Name == "CompanyKey") + 1);
+                Assert.Equal(2500, companies.Count);
+                Assert.Equal(new[] { "ACME-ES", "ACME-PT" }, companies.Distinct().Cast<string>().OrderBy(c => c));
+            }
+        }
+
+        [Fact]
+        public void A_list_past_30000_rows_is_cut_with_a_warning()
+        {
+            using (Excel.LogIn())
+            {
+                var sheet = Excel.NewSheet();
+                Excel.Press(Add(1, 1, "Payroll movements"), "btnOK");
+                Assert.Equal(Resources.RES_ErrMaxRowsLimit, Excel.AnswerMessage(400));
+                Assert.Equal(30000, Excel.Ui(() => Table(sheet).Table.ListRows.Count));
+            }
+        }
+
+        [Fact]
+        public void An_empty_list_gives_one_blank_row_when_asked()
+        {
+            using (Excel.LogIn())
+            {
+                var sheet = Excel.NewSheet();
+                var dialog = Add(1, 1, "Open vacancies");
+                Excel.Ui(() => Excel.Find<CheckBox>(dialog, "chkFillOneRow").Checked = true);
+                Excel.Press(dialog, "btnOK");
+                Excel.WaitUntil(() => sheet.ListObjects.Count == 1);
+                var table = Table(sheet).Table;
+                Assert.Equal(new object[] { null }, Column(table, 1));
+            }
         }
     }
 }

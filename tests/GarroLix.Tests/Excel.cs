@@ -106,9 +106,9 @@ namespace GarroLix.Tests
         }
 
         /// <summary>Waits for a message box, closes it as its OK button does and returns its text.</summary>
-        public static string AnswerMessage()
+        public static string AnswerMessage(int seconds = 60)
         {
-            var box = WaitFor<Form>(f => f.GetType().Name == "MessageBoxForm");
+            var box = WaitFor<Form>(f => f.GetType().Name == "MessageBoxForm", seconds);
             return Ui(() =>
             {
                 box.DialogResult = DialogResult.OK;
