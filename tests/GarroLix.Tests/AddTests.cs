@@ -59,6 +59,10 @@ namespace GarroLix.Tests
             }
         }
     
+        /// <summary>The columns the dialog edits (its grid is bound to them).</summary>
+        internal static Columns EditedColumns(ColumnEdit edit) =>
+            (Columns)typeof(ColumnEdit).GetProperty("Columns", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(edit);
+
         internal static List<ParameterControl> ParameterControls(QueryParameters dialog) =>
             Excel.Ui(() => Excel.Find<GroupBox>(dialog, "gbParameters").Controls.OfType<ParameterControl>().ToList());
 
@@ -148,7 +152,7 @@ namespace GarroLix.Tests
                 var parameters = Add(4, 3, "Employees");
                 Excel.Press(parameters, "btnColumns");
                 var edit = Excel.WaitFor<ColumnEdit>();
-                var columns = (Columns)typeof(ColumnEdit).GetProperty("Columns", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(edit);
+                var columns = EditedColumns(edit);
                 var grid = Excel.Find<DataGridView>(edit, "dgvColumns");
                 void Select(string name) => Excel.Ui(() => grid.CurrentCell = grid.Rows[columns.IndexOf(columns.Single(c => c.Name == name))].Cells[0]);
 
@@ -210,7 +214,7 @@ namespace GarroLix.Tests
                 }
             })));
             Excel.WaitFor<ColumnEdit>();
-            var columns = (Columns)typeof(ColumnEdit).GetProperty("Columns", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(edit);
+            var columns = EditedColumns(edit);
 
             string Refused(Action change)
             {
