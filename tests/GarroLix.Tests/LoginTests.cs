@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using GarroLix.Auth;
 using GarroLix.Properties;
@@ -24,6 +25,28 @@ namespace GarroLix.Tests
                         Ribbon.cmbSubscriptions.Items.Select(i => i.Label));
                     Assert.NotNull(Settings.Default.Token?.AccessToken);
                 });
+            }
+        }
+
+        [Fact]
+        public void Cancel_closes_the_wait_and_leaves_the_user_logged_out()
+        {
+            Settings.Default.Token = null;
+            Environment.SetEnvironmentVariable("STANDIN_BROWSER", "off");
+            try
+            {
+                Excel.Click(Ribbon.btnLogin);
+                var wait = Excel.WaitFor<WaitDialog>();
+                Excel.Press(wait, "btnCancel");
+                Excel.WaitUntil(() => !wait.Visible);
+                Excel.Ui(() => Assert.True(Ribbon.btnLogin.Enabled && !Ribbon.btnLogout.Enabled));
+                Assert.Null(Settings.Default.Token);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("STANDIN_BROWSER", null);
+                // the closed dialog still polls the token endpoint: let that end
+                Services.Approve();
             }
         }
 

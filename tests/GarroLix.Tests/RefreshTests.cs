@@ -39,12 +39,6 @@ namespace GarroLix.Tests
         private static object[] Column(XL.ListObject table, string name) =>
             AddTests.Column(table, Definition(Part(table)).Columns.Where(c => c.IsVisible).ToList().FindIndex(c => c.Name == name) + 1).ToArray();
 
-        /// <summary>Clicks a ribbon button and waits until its handler is done.</summary>
-        private static void ClickAndWait(Microsoft.Office.Tools.Ribbon.RibbonButton button)
-        {
-            Excel.Ui(() => button.PerformClick());
-        }
-
         [Fact]
         public void Refresh_reads_the_selected_table_again_restores_its_name_and_refreshes_its_pivots()
         {
@@ -63,7 +57,8 @@ namespace GarroLix.Tests
                 Settings.Default.AutoRefreshPivots = true;
                 try
                 {
-                    ClickAndWait(Ribbon.btnRefresh);
+                    Excel.Click(Ribbon.btnRefresh);
+                    Excel.WaitUntil(() => pivot.RefreshCount == 1);
                 }
                 finally
                 {
@@ -133,8 +128,8 @@ namespace GarroLix.Tests
 
                 // a plain refresh reads the definition written back
                 Excel.Ui(() => Excel.Cell(3, 2).Value = "edited");
-                ClickAndWait(Ribbon.btnRefresh);
-                Assert.NotEqual("edited", Excel.Ui(() => Excel.Cell(3, 2).Value));
+                Excel.Click(Ribbon.btnRefresh);
+                Excel.WaitUntil(() => !"edited".Equals(Excel.Cell(3, 2).Value));
                 Assert.All(Column(table, "Department"), v => Assert.Equal(3.0, v));
                 Assert.DoesNotContain("Name", Excel.Ui(() => Enumerable.Range(2, 8).Select(c => Excel.Cell(2, c).Value).ToList()));
             }
@@ -178,6 +173,8 @@ namespace GarroLix.Tests
         {
             using (Excel.LogIn())
             {
+                // a workbook of its own: refresh all reads every table of the active workbook
+                Excel.Ui(() => Excel.App.Workbooks.Add());
                 var first = Excel.NewSheet();
                 var a = AddEmployees(2, 2);
                 var second = Excel.NewSheet();
@@ -189,7 +186,8 @@ namespace GarroLix.Tests
                     ((XL.Range)second.Cells[3, 2]).Value = "edited";
                     first.Activate();
                 });
-                ClickAndWait(Ribbon.btnRefreshTudo);
+                Excel.Click(Ribbon.btnRefreshTudo);
+                Excel.WaitUntil(() => !"edited".Equals(((XL.Range)second.Cells[3, 2]).Value));
                 Excel.Ui(() =>
                 {
                     Assert.NotEqual("edited", ((XL.Range)first.Cells[3, 2]).Value);

@@ -9,6 +9,15 @@ namespace GarroLix.Tests
 {
     internal static class Services
     {
+        /// <summary>Approves the pending sign-ins, as the user's visit to the verification page does.</summary>
+        public static void Approve()
+        {
+            using (var client = new HttpClient())
+            {
+                client.PostAsync("https://localhost/stand-in/approve", new StringContent("")).Result.EnsureSuccessStatusCode();
+            }
+        }
+
         public static TokenResponse DeviceFlowToken()
         {
             using (var client = new HttpClient())
@@ -17,7 +26,7 @@ namespace GarroLix.Tests
                     client.PostAsync("https://localhost" + path, new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
 
                 var code = JsonConvert.DeserializeObject<DeviceAuthorizationResponse>(Post("/connect/deviceauthorization", new Dictionary<string, string> { ["client_id"] = "tests" }));
-                Post("/stand-in/approve", new Dictionary<string, string>());
+                Approve();
                 return JsonConvert.DeserializeObject<TokenResponse>(Post("/connect/token", new Dictionary<string, string>
                 {
                     ["grant_type"] = "urn:ietf:params:oauth:grant-type:device_code",
