@@ -87,7 +87,7 @@ namespace GarroLix.Tests
 
                 Excel.Ui(() =>
                 {
-                    Globals.Factory.GetVstoObject(sheet).Controls.AddListObject(Excel.Cell(5, 5), "Plain");
+                    Globals.Factory.GetVstoObject(sheet).Controls.AddListObject(Excel.Cell(5, 5), "NotTheAddIns");
                     Excel.Cell(5, 5).Select();
                 });
                 Excel.Click(Ribbon.btnRefreshWithParams);
