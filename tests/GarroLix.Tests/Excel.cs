@@ -90,7 +90,7 @@ namespace GarroLix.Tests
         public static IDisposable LogIn()
         {
             Click(Ribbon.btnLogin);
-            WaitUntil(() => Ribbon.ddCompanies.Items.Count > 1);
+            WaitUntil(() => Ribbon.ddCompanies.Items.Count > 1 && AddIn.Context.QueryItems.Any());
             return new LogOut();
         }
 
