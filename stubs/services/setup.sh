@@ -23,7 +23,8 @@ if ! openssl x509 -in "$C/server.crt" -noout -ext subjectAltName 2>/dev/null | g
 fi
 getent hosts "$ALIAS" >/dev/null || { echo "127.0.0.1 $ALIAS" >>/etc/hosts; echo "added $ALIAS to /etc/hosts"; }
 T=/usr/local/share/ca-certificates/garrolix-standin-ca.crt
-cmp -s "$C/ca.crt" "$T" || { cp "$C/ca.crt" "$T"; update-ca-certificates >/dev/null 2>&1; echo "CA added to the system store"; }
+# a new CA: servers still running (from another checkout) hold a certificate it did not sign
+cmp -s "$C/ca.crt" "$T" || { cp "$C/ca.crt" "$T"; update-ca-certificates >/dev/null 2>&1; echo "CA added to the system store"; bash "$0" stop; }
 # ca-certificates-mono's hook syncs Mono's own store; this makes sure
 ! command -v cert-sync >/dev/null || cert-sync --quiet /etc/ssl/certs/ca-certificates.crt >/dev/null 2>&1 || true
 start() {  # name port script
