@@ -300,7 +300,9 @@ namespace GarroLix.Tests
             {
                 var sheet = Excel.NewSheet();
                 Excel.Press(Add(1, 1, "Payroll movements"), "btnOK");
-                Assert.Equal(Resources.RES_ErrMaxRowsLimit, Excel.AnswerMessage(400));
+                var warning = Excel.AnswerMessage(400);
+                Assert.Equal(Resources.RES_ErrMaxRowsLimit, warning);
+                Assert.DoesNotContain("{", warning);
                 Assert.Equal(30000, Excel.Ui(() => Table(sheet).Table.ListRows.Count));
             }
         }
