@@ -28,6 +28,7 @@ namespace GarroLix
             if (!string.IsNullOrEmpty(Settings.Default.LogFile))
             {
                 Trace.Listeners.Add(new TextWriterTraceListener(Settings.Default.LogFile, "RoseXlsAddInListener") { Filter = new EventTypeFilter(SourceLevels.All) });
+                Trace.AutoFlush = true;
                 Trace.TraceInformation("Log Init.");
                 Trace.Flush();
             }

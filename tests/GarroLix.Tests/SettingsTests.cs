@@ -118,6 +118,13 @@ namespace GarroLix.Tests
             try
             {
                 Assert.Equal("pt", Start("pt-BR"));
+                using (var file = new StreamReader(new FileStream(logFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                {
+                    var lines = file.ReadToEnd();
+                    Assert.Contains("Log Init.", lines);
+                    Assert.Contains("Language set to pt.", lines);
+                }
+
                 Settings.Default.LogFile = "";
                 Assert.Equal("es", Start("es-ES"));
                 Assert.Equal("en", Start("de-DE"));
@@ -129,10 +136,6 @@ namespace GarroLix.Tests
                 Trace.Listeners["RoseXlsAddInListener"].Close();
                 Trace.Listeners.Remove("RoseXlsAddInListener");
             }
-
-            var lines = File.ReadAllText(logFile);
-            Assert.Contains("Log Init.", lines);
-            Assert.Contains("Language set to pt.", lines);
         }
     }
 }
