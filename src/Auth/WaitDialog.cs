@@ -35,6 +35,9 @@ namespace GarroLix.Auth
             lblText.Text = string.Format(lblText.Text, deviceAuthorizationResponse.UserCode);
             Client = client;
             DeviceAuthorizationResponse = deviceAuthorizationResponse;
+            var cancelSource = new CancellationTokenSource();
+            CancelToken = cancelSource.Token;
+            FormClosed += (s, e) => cancelSource.Cancel();
         }
 
         private async void WaitDialog_Shown(object sender, EventArgs e)

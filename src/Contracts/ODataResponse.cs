@@ -15,10 +15,10 @@ namespace GarroLix.Contracts
 
 
         /// <summary>
-        /// A null count from JSON falls back to the number of items already in Items.
+        /// A null count from JSON falls back to the number of items already in Items, if any.
         /// </summary>
         [JsonProperty("count")]
-        public int? Count { get => this._count; set => this._count = value ?? this.Items.Count; }
+        public int? Count { get => this._count; set => this._count = value ?? this.Items?.Count; }
 
         [JsonProperty("items")]
         public ICollection<T> Items { get; set; }

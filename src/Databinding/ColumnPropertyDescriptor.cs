@@ -102,7 +102,7 @@ namespace GarroLix.Databinding
                 && propertyDescriptor.columnInstance.Name == this.columnInstance.Name;
         }
 
-        public override int GetHashCode() => base.GetHashCode();
+        public override int GetHashCode() => this.columnInstance.Name.GetHashCode();
 
         public override bool CanResetValue(object component) => false;
 

@@ -77,7 +77,7 @@ namespace GarroLix.Engines
             _proxy = proxy;
 
             // Because the stopwatch starts here, a first call made 0.5 s after construction sees
-            // Elapsed.Seconds = 0 and sleeps the full 3000 ms.
+            // 0 whole seconds elapsed and sleeps the full 3000 ms.
             Stopwatch.Start();
         }
 
@@ -90,10 +90,10 @@ namespace GarroLix.Engines
         {
             // Republics can consume api at a maximum of 20 request per minute
 
-            Thread.Sleep(Math.Max(0, (3 - Stopwatch.Elapsed.Seconds) * 1000));
+            Thread.Sleep(Math.Max(0, (3 - (int)Stopwatch.Elapsed.TotalSeconds) * 1000));
             // Restarting after the wait makes the next gap count from this request. The wait above
-            // uses Elapsed.Seconds, the whole-seconds part of the time: 1.4 s elapsed gives (3 -
-            // 1) * 1000 = 2000 ms of sleep, while 5 s gives a negative value that is clamped to 0.
+            // uses the whole seconds elapsed: 1.4 s elapsed gives (3 - 1) * 1000 = 2000 ms of sleep,
+            // while 5 s gives a negative value that is clamped to 0.
             // Thread.Sleep blocks the calling thread for the whole delay.
             Stopwatch.Restart();
 

@@ -71,6 +71,7 @@ namespace GarroLix.Engines
             try
             {
                 QueryItems?.Clear();
+                QueryInstancesCache.Clear();
                 SelectedCompany = null;
 
                 SelectedSubscription = subscription;

@@ -138,7 +138,7 @@ namespace GarroLix.Exceptions
         /// <summary>
         /// Callers must check for success first, because any status not listed, including success
         /// codes, reaches default and throws. BadRequest passes null so the server's body becomes
-        /// the message, while HttpVersionNotSupported returns without throwing.
+        /// the message.
         /// </summary>
         public static void HandleRequestException(HttpResponseMessage httpResponse)
         {
@@ -168,7 +168,7 @@ namespace GarroLix.Exceptions
                 case System.Net.HttpStatusCode.GatewayTimeout:
                     throw new RequestException(Properties.Resources.RES_PeopleServerUnavailable, httpResponse);
                 case System.Net.HttpStatusCode.HttpVersionNotSupported:
-                    return;
+                    throw new RequestException(Properties.Resources.RES_PeopleServerUnavailable, httpResponse);
                 default:
                     throw new RequestException(Properties.Resources.RES_PeopleServerUnavailable, httpResponse);
             }

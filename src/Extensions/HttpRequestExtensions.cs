@@ -18,18 +18,18 @@ namespace GarroLix.Extensions
         public static async Task<HttpResponseMessage> PostExAsync(this HttpClient client, System.Uri requestUri, HttpContent content, CancellationToken cancellationToken)
         {
             var request = new HttpRequestMessage(HttpMethod.Post, requestUri) { Content = content };
-            return await client.SendExAsync(request);
+            return await client.SendExAsync(request, cancellationToken);
         }
 
         public static async Task<HttpResponseMessage> GetExAsync(this HttpClient client, System.Uri requestUri, CancellationToken cancellationToken)
         {
             var request = new HttpRequestMessage(HttpMethod.Get, requestUri);
-            return await client.SendExAsync(request);
+            return await client.SendExAsync(request, cancellationToken);
         }
 
-        public static async Task<HttpResponseMessage> SendExAsync(this HttpClient client, HttpRequestMessage request)
+        public static async Task<HttpResponseMessage> SendExAsync(this HttpClient client, HttpRequestMessage request, CancellationToken cancellationToken = default(CancellationToken))
         {
-            return await client.SendAsync(request);
+            return await client.SendAsync(request, cancellationToken);
         }
 
         public static HttpResponseMessage TraceRequestFailure(this HttpResponseMessage httpResponse, [CallerMemberName] string callerMember = null)

@@ -52,7 +52,7 @@ namespace GarroLix.Utilities
                 return false;
             }
 
-            if (target.Minor > current.Minor)
+            if (target.Minor > current.Minor && showMessage)
             {
                 MessageBox.Show(Resources.RES_WarningNewVersion,
                 Assembly.GetExecutingAssembly().GetCustomAttribute<AssemblyProductAttribute>()?.Product,
@@ -65,7 +65,7 @@ namespace GarroLix.Utilities
         {
             if (String.IsNullOrWhiteSpace(selectFields)) throw new System.ArgumentNullException(nameof(selectFields));
 
-            selectFields = $"select={selectFields}";
+            selectFields = $"$select={selectFields}";
             var otheFieldsExt = "";
 
             if (!String.IsNullOrWhiteSpace(filterFields))
@@ -108,8 +108,14 @@ namespace GarroLix.Utilities
                 }
             }, null);
 
-            newContext.BeginMessageLoop();
-            SynchronizationContext.SetSynchronizationContext(oldContext);
+            try
+            {
+                newContext.BeginMessageLoop();
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(oldContext);
+            }
             return ret;
         }
 

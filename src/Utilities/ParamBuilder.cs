@@ -137,13 +137,14 @@ namespace GarroLix.Utilities
                 case AttributeDataType.Date:
                 case AttributeDataType.Time:
                     {
+                        var format = item.DataType == AttributeDataType.Date ? "yyyy-MM-dd" : "s";
                         if (value is double v)
                         {
-                            return DateTime.FromOADate(v).ToString("yyyy-MM-dd");
+                            return DateTime.FromOADate(v).ToString(format);
                         }
                         else
                         {
-                            return ((DateTime)Convert.ChangeType(value, typeof(DateTime))).ToString("yyyy-MM-dd");
+                            return ((DateTime)Convert.ChangeType(value, typeof(DateTime))).ToString(format);
                         }
                     }
                 case AttributeDataType.Decimal:
@@ -170,7 +171,7 @@ namespace GarroLix.Utilities
                 case AttributeDataType.ValueListItem:
                     return Convert.ChangeType(value, typeof(int));
                 case AttributeDataType.UniqueIdentifier:
-                    return Convert.ChangeType(value, typeof(Guid));
+                    return Guid.Parse(Convert.ToString(value));
                 case AttributeDataType.LocalizableAttribute:
                 case AttributeDataType.Binary:
                 case AttributeDataType.Image:

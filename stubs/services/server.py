@@ -39,7 +39,7 @@ def odata(items, q):  # $filter (the clauses the add-in sends), $select; -> (pag
             if not m: raise Err(400, 'unsupported $filter clause: ' + cl)
             vals = re.findall(r"'([^']*)'", m[2]) if ' in ' in cl else [m[2]]
             items = [i for i in items if any(k.lower() == m[1].lower() and str(v) in vals for k, v in i.items())]
-    sel = [s.strip().lower() for s in (q.get('$select') or q.get('select') or '').split(',') if s.strip()]
+    sel = [s.strip().lower() for s in q.get('$select', '').split(',') if s.strip()]
     return [{k: v for k, v in i.items() if k not in ('hr', 'features') and (not sel or k.lower() in sel)}
             for i in page(items, q)], len(items)
 

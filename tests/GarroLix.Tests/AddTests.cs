@@ -21,13 +21,18 @@ namespace GarroLix.Tests
         /// <summary>Clicks Add at the cell and picks the list in the source dialog.</summary>
         internal static QueryParameters Add(int row, int column, string list)
         {
+            Choose(row, column, list);
+            return Excel.WaitFor<QueryParameters>();
+        }
+
+        private static void Choose(int row, int column, string list)
+        {
             Excel.Ui(() => Excel.Cell(row, column).Select());
             Excel.Click(Ribbon.btnAdicionar);
             var sources = Excel.WaitFor<SelectSourceList>();
             Excel.Ui(() => Excel.Find<System.Windows.Forms.ListBox>(sources, "lstSources").SelectedItem =
                 Excel.AddIn.Context.QueryItems.Single(q => q.Description == list));
             Excel.Press(sources, "btnOK");
-            return Excel.WaitFor<QueryParameters>();
         }
 
         internal static (XL.ListObject Table, QueryInstance Definition) Table(XL.Worksheet sheet) => Excel.Ui(() =>
@@ -290,6 +295,26 @@ namespace GarroLix.Tests
                 var companies = Column(table, definition.Columns.Where(c => c.IsVisible).ToList().FindIndex(c => c.Name == "CompanyKey") + 1);
                 Assert.Equal(2500, companies.Count);
                 Assert.Equal(new[] { "ACME-ES", "ACME-PT" }, companies.Distinct().Cast<string>().OrderBy(c => c));
+            }
+        }
+
+        [Fact]
+        public void Another_subscription_reads_the_list_definition_again()
+        {
+            using (Excel.LogIn())
+            {
+                Excel.Pick(Ribbon.cmbSubscriptions, "Midway Next HR");
+                Assert.Equal(Resources.RES_WarningNewVersion, Excel.AnswerMessage());
+                Excel.WaitUntil(() => Excel.AddIn.Context.SelectedSubscription?.Description == "Midway Next HR" && Ribbon.ddCompanies.Items.Count > 1);
+                var sheet = Excel.NewSheet();
+                Excel.Press(Add(1, 1, "Salary review (restricted)"), "btnOK");
+                Excel.WaitUntil(() => sheet.ListObjects.Count == 1);
+
+                // Zeta may not read it: the definition read for Midway is not reused there
+                Excel.Pick(Ribbon.cmbSubscriptions, "Zeta Industries HR");
+                Excel.WaitUntil(() => Excel.AddIn.Context.SelectedSubscription?.Description == "Zeta Industries HR" && Ribbon.ddCompanies.Items.Count > 1);
+                Choose(1, 5, "Salary review (restricted)");
+                Assert.StartsWith(string.Format(Resources.RES_ListAccessDenied, "Salary review (restricted)", "hr-main"), Excel.AnswerMessage());
             }
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading;
 using GarroLix.Auth;
 using GarroLix.Properties;
 using Xunit;
@@ -41,12 +42,16 @@ namespace GarroLix.Tests
                 Excel.WaitUntil(() => !wait.Visible);
                 Excel.Ui(() => Assert.True(Ribbon.btnLogin.Enabled && !Ribbon.btnLogout.Enabled));
                 Assert.Null(Settings.Default.Token);
+
+                // the closed dialog polls no more: a later approval gives it no token
+                Thread.Sleep(2000);
+                Services.Approve();
+                Thread.Sleep(3000);
+                Excel.Ui(() => Assert.Null(wait.TokenResponse));
             }
             finally
             {
                 Environment.SetEnvironmentVariable("STANDIN_BROWSER", null);
-                // the closed dialog still polls the token endpoint: let that end
-                Services.Approve();
             }
         }
 

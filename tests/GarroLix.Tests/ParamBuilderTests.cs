@@ -29,7 +29,10 @@ namespace GarroLix.Tests
         {
             Assert.Equal(true, Built(Value(AttributeDataType.Boolean, "True")));
             Assert.Equal("2024-02-29", Built(Value(AttributeDataType.Date, new DateTime(2024, 2, 29, 13, 30, 0))));
-            Assert.Equal("2024-02-29", Built(Value(AttributeDataType.DateTime, 45351.0)));
+            Assert.Equal("2024-02-29T13:30:00", Built(Value(AttributeDataType.DateTime, 45351.5625)));
+            Assert.Equal("2024-02-29T13:30:00", Built(Value(AttributeDataType.Time, "2024-02-29 13:30")));
+            var id = Guid.NewGuid();
+            Assert.Equal(id, Built(Value(AttributeDataType.UniqueIdentifier, id.ToString())));
             Assert.Equal(12.5m, Built(Value(AttributeDataType.Money, 12.5)));
             Assert.Equal(3, Built(Value(AttributeDataType.ValueList, 3L)));
             Assert.Equal("7", Built(Value(AttributeDataType.Text, 7)));

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using GarroLix.Contracts;
 using GarroLix.Forms;
@@ -242,6 +243,15 @@ namespace GarroLix.Tests
             Assert.Equal(Guid.Empty, Helpers.GetIdFromListName("Table1"));
             Assert.Equal(Guid.Empty, Helpers.GetIdFromListName(Constants.DataTablePrefix + "not-an-id"));
             Assert.Throws<ArgumentNullException>(() => Helpers.GetIdFromListName(null));
+        }
+
+        [Fact]
+        public void A_failed_run_gives_its_error_and_leaves_the_threads_context_as_it_was()
+        {
+            var context = SynchronizationContext.Current;
+            var error = Assert.Throws<AggregateException>(() => Helpers.RunSync<int>(() => throw new InvalidOperationException("failed")));
+            Assert.Equal("failed", error.InnerException.Message);
+            Assert.Same(context, SynchronizationContext.Current);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Reflection;
@@ -10,7 +11,9 @@ using GarroLix.Contracts;
 using GarroLix.Engines;
 using GarroLix.Entities;
 using GarroLix.Exceptions;
+using GarroLix.Extensions;
 using GarroLix.Properties;
+using Newtonsoft.Json;
 using Xunit;
 
 namespace GarroLix.Tests
@@ -67,7 +70,21 @@ namespace GarroLix.Tests
             Assert.Equal(Resources.RES_PeopleResourceNotFound, Thrown(HttpStatusCode.NotFound, "not json").Message);
             Assert.Equal(Resources.RES_PeopleNoAccess, Thrown(HttpStatusCode.Unauthorized, "").Message);
             Assert.Equal(Resources.RES_PeopleAccessDenied, Thrown(HttpStatusCode.Forbidden, "").Message);
-            RequestException.HandleRequestException(new HttpResponseMessage(HttpStatusCode.HttpVersionNotSupported));
+            Assert.Equal(Resources.RES_PeopleServerUnavailable, Thrown(HttpStatusCode.HttpVersionNotSupported, "").Message);
+        }
+
+        [Fact]
+        public void A_page_reads_a_null_count_before_its_items_and_requests_stop_at_a_cancelled_token()
+        {
+            var page = JsonConvert.DeserializeObject<ODataResponse<Company>>("{\"count\":null,\"items\":[{\"companyKey\":\"C01\"}]}");
+            Assert.Equal("C01", page.Items.Single().Codigo);
+
+            var cancelled = new CancellationToken(true);
+            using (var client = new HttpClient())
+            {
+                Assert.IsAssignableFrom<OperationCanceledException>(Failure(client.GetExAsync(new Uri("https://localhost/"), cancelled)));
+                Assert.IsAssignableFrom<OperationCanceledException>(Failure(client.PostExAsync(new Uri("https://localhost/stand-in/approve"), new StringContent(""), cancelled)));
+            }
         }
 
         [Fact]
