@@ -21,7 +21,7 @@ namespace GarroLix
 
         private void RoseRibbon_Load(object sender, RibbonUIEventArgs e)
         {
-            Globals.ThisAddIn.Ribon = this;
+            Globals.ThisAddIn.Ribbon = this;
 
             AssemblyProductAttribute assemblyProductAttribute = Assembly.GetExecutingAssembly().GetCustomAttribute<AssemblyProductAttribute>();
 
@@ -315,9 +315,9 @@ namespace GarroLix
 
         public class ExcelWindow : IWin32Window
         {
-            public ExcelWindow(int hwNd)
+            public ExcelWindow(int hwnd)
             {
-                this.Handle = new IntPtr(hwNd);
+                this.Handle = new IntPtr(hwnd);
             }
 
             public IntPtr Handle { get; private set; }

@@ -67,7 +67,7 @@ namespace GarroLix
             return base.CreateRibbonObjects();
         }
 
-        internal RoseRibbon Ribon { get; set; }
+        internal RoseRibbon Ribbon { get; set; }
 
         private readonly string Title = Assembly.GetExecutingAssembly().GetCustomAttribute<AssemblyProductAttribute>()?.Product;
         internal Context Context { get; } = new Context();

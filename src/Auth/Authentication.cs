@@ -56,11 +56,11 @@ namespace GarroLix.Auth
 
             DeviceAuthorizationResponse authResponse = await RequestDeviceAuthorizationAsync(Client);
 
-            using (var waitDialong = new WaitDialog(this.RequestAccessTokenAsync, Client, authResponse))
+            using (var waitDialog = new WaitDialog(this.RequestAccessTokenAsync, Client, authResponse))
             {
-                if (waitDialong.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                if (waitDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
-                    Token = waitDialong.TokenResponse;
+                    Token = waitDialog.TokenResponse;
                 }
             }
 
@@ -134,7 +134,7 @@ namespace GarroLix.Auth
             }
         }
 
-        private async Task<TokenResponse> RequestAccessTokenAsync(HttpClient client, DeviceAuthorizationResponse authResponse, CancellationToken cancelationsToken)
+        private async Task<TokenResponse> RequestAccessTokenAsync(HttpClient client, DeviceAuthorizationResponse authResponse, CancellationToken cancellationToken)
         {
             var authorizationEndpointUri = new UriBuilder
             {
@@ -145,9 +145,9 @@ namespace GarroLix.Auth
 
             int pollingDelay = authResponse.Interval;
 
-            while (!cancelationsToken.IsCancellationRequested)
+            while (!cancellationToken.IsCancellationRequested)
             {
-                cancelationsToken.ThrowIfCancellationRequested();
+                cancellationToken.ThrowIfCancellationRequested();
 
                 var request = new HttpRequestMessage(HttpMethod.Post, authorizationEndpointUri.Uri)
                 {

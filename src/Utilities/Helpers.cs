@@ -66,7 +66,7 @@ namespace GarroLix.Utilities
             if (String.IsNullOrWhiteSpace(selectFields)) throw new System.ArgumentNullException(nameof(selectFields));
 
             selectFields = $"$select={selectFields}";
-            var otheFieldsExt = "";
+            var otherFieldsExt = "";
 
             if (!String.IsNullOrWhiteSpace(filterFields))
             {
@@ -75,10 +75,10 @@ namespace GarroLix.Utilities
 
             if (otherFields.Length > 0)
             {
-                otheFieldsExt = $"&{String.Join("&", otherFields)}";
+                otherFieldsExt = $"&{String.Join("&", otherFields)}";
             }
 
-            var query = $"{selectFields}{filterFields}{otheFieldsExt}&$count=true";
+            var query = $"{selectFields}{filterFields}{otherFieldsExt}&$count=true";
             return query;
         }
 
