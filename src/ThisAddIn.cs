@@ -97,7 +97,7 @@ namespace GarroLix
             }
 
             // cleanup orphan xmlparts
-            var parts = wb.CustomXMLParts.SelectByNamespace("http://schemas.ixriren.com/roseaddin/v1.0");
+            var parts = wb.CustomXMLParts.SelectByNamespace(Constants.XmlNameSpace);
             if (parts.Count > 0)
             {
                 var tables = new List<Guid>();

@@ -12,7 +12,7 @@ using System.Xml.Serialization;
 
 namespace GarroLix.Contracts
 {
-    [XmlRoot(Namespace = "http://schemas.ixriren.com/roseaddin/v1.0", ElementName = "Columns")]
+    [XmlRoot(Namespace = GarroLix.Utilities.Constants.XmlNameSpace, ElementName = "Columns")]
     public class Columns : BindingList<ColumnInstance>
     {
         public Columns() { }

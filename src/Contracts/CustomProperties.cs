@@ -6,7 +6,7 @@ using System.Xml.Serialization;
 
 namespace GarroLix.Contracts
 {
-    [XmlRoot(Namespace = "http://schemas.ixriren.com/roseaddin/v1.0", ElementName = "CustomProperties")]
+    [XmlRoot(Namespace = GarroLix.Utilities.Constants.XmlNameSpace, ElementName = "CustomProperties")]
     public class CustomProperties
     {
         public bool FillOneRowWhenEmpty { get; set; }

@@ -245,7 +245,7 @@ namespace GarroLix.Engines
         private async Task<int> LoadAvailableListsAsync(CancellationToken cancellationToken = default(CancellationToken))
         {
             QueryItems.Clear();
-            QueryItems.ApiVersion = "2.0";
+            QueryItems.ApiVersion = Constants.CurrentApiVersion;
 
             var data = await Connector.GetAvailableListsAsync(SelectedSubscription, cancellationToken);
 
@@ -317,7 +317,7 @@ namespace GarroLix.Engines
 
                 do
                 {
-                    data = await Connector.GetAppDataAsync<DataRecordV1>($"{dataInfo.ModuleName}/{dataInfo.ServiceName}/list?listname={dataInfo.QueryName}&%24skip={skip}&%24top={1000}&%24count=false{sortAttributes}", SelectedSubscription, content, CancellationTokenSource.Token);
+                    data = await Connector.GetAppDataAsync<DataRecordV1>($"{dataInfo.ModuleName}/{dataInfo.ServiceName}/list?listname={dataInfo.QueryName}&%24skip={skip}&%24top={Constants.RowCountPerRequest}&%24count=false{sortAttributes}", SelectedSubscription, content, CancellationTokenSource.Token);
 
                     if (data.Count > 0)
                     {
@@ -325,21 +325,21 @@ namespace GarroLix.Engines
 
                         skip += data.Count;
 
-                        if (skip >= 30000)
+                        if (skip >= Constants.MaxDataRowCount)
                         {
                             list.Limited = true;
                             break;
                         }
                     }
                 }
-                while (data.Count == 1000);
+                while (data.Count == Constants.RowCountPerRequest);
             }
             else
             {
                 DataRecord data = null;
                 do
                 {
-                    data = await Connector.GetAppDataAsync<DataRecord>($"querybuilder/listmodels/odata/{dataInfo.ModuleName}/{dataInfo.ServiceName}?listname={dataInfo.QueryName}&%24skip={skip}&%24top={1000}&%24count=false{sortAttributes}", SelectedSubscription, content, CancellationTokenSource.Token);
+                    data = await Connector.GetAppDataAsync<DataRecord>($"querybuilder/listmodels/odata/{dataInfo.ModuleName}/{dataInfo.ServiceName}?listname={dataInfo.QueryName}&%24skip={skip}&%24top={Constants.RowCountPerRequest}&%24count=false{sortAttributes}", SelectedSubscription, content, CancellationTokenSource.Token);
 
                     if (data.Count > 0)
                     {
@@ -348,14 +348,14 @@ namespace GarroLix.Engines
 
                         skip += data.Count;
 
-                        if (skip >= 30000)
+                        if (skip >= Constants.MaxDataRowCount)
                         {
                             list.Limited = true;
                             break;
                         }
                     }
                 }
-                while (data.Count == 1000);
+                while (data.Count == Constants.RowCountPerRequest);
             }
 
             if (list.Count == 0 && dataInfo.CustomProperties.FillOneRowWhenEmpty)

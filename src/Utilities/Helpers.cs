@@ -16,16 +16,16 @@ namespace GarroLix.Utilities
         public static string CreateListNameByDataInfo(QueryInstance dataInfo)
         {
             //In XL the OData lists names only accept alphanumeric characters (letters, digits and underscore). 
-            return $"ROSEXLS_{dataInfo.Id:N}";
+            return $"{Constants.DataTablePrefix}{dataInfo.Id:N}";
         }
 
         public static Guid GetIdFromListName(String listName)
         {
             if (listName == null) throw new System.ArgumentNullException(nameof(listName));
 
-            if (listName.StartsWith("ROSEXLS_"))
+            if (listName.StartsWith(Constants.DataTablePrefix))
             {
-                if (Guid.TryParseExact(listName.Substring("ROSEXLS_".Length), "N", out Guid id))
+                if (Guid.TryParseExact(listName.Substring(Constants.DataTablePrefix.Length), "N", out Guid id))
                 {
                     return id;
                 }
@@ -36,7 +36,7 @@ namespace GarroLix.Utilities
         public static bool CheckVersion(String version, bool showMessage)
         {
             if (String.IsNullOrWhiteSpace(version)) throw new System.ArgumentNullException(nameof(version));
-            var current = new Version(2, 0);
+            var current = new Version(Constants.CurrentApiVersion);
             var target = new Version(version);
 
 
