@@ -34,7 +34,7 @@ namespace GarroLix
             Globals.ThisAddIn.Context.Companies.ListChanged += Companies_ListChanged;
             Globals.ThisAddIn.Context.OnLoggedIn += Context_OnLoggedIn;
             Globals.ThisAddIn.Context.OnLoggedOut += Context_OnLoggedOut;
-            Globals.ThisAddIn.Context.OnSubscriptionsLoaded += Context_OnSubscriptionsLoaded; ;
+            Globals.ThisAddIn.Context.OnSubscriptionsLoaded += Context_OnSubscriptionsLoaded;
         }
 
 

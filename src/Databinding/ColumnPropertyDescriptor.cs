@@ -85,7 +85,7 @@ namespace GarroLix.Databinding
         /// Adds ListBindableAttribute(false) only when the property type implements IList, so
         /// binding does not treat such a column as a child list.
         /// </summary>
-        public override AttributeCollection Attributes => (typeof(IList)).IsAssignableFrom(this.PropertyType)
+        public override AttributeCollection Attributes => typeof(IList).IsAssignableFrom(this.PropertyType)
             ? new AttributeCollection(this.GetAllAttributes())
             : base.Attributes;
 

@@ -71,10 +71,7 @@ namespace GarroLix.Databinding
             var columnProperties = columns
                 .Where(c => c.IsVisible)
                 .Select(c => new ColumnPropertyDescriptor(c));
-            var propArr = columnProperties.ToArray();
-
-            var array = (PropertyDescriptor[])propArr;
-            this.properties = new PropertyDescriptorCollection(array);
+            this.properties = new PropertyDescriptorCollection(columnProperties.ToArray());
         }
 
         #region IList interface
@@ -151,7 +148,7 @@ namespace GarroLix.Databinding
         /// </summary>
         public PropertyDescriptorCollection GetItemProperties(PropertyDescriptor[] listAccessors) => listAccessors == null || listAccessors.Length == 0
                 ? this.properties
-                : ListBindingHelper.GetListItemProperties((listAccessors[0]).PropertyType);
+                : ListBindingHelper.GetListItemProperties(listAccessors[0].PropertyType);
 
         public string GetListName(PropertyDescriptor[] listAccessors) => this.GetType().Name;
         public int IndexOf(object value) => throw new NotImplementedException();

@@ -120,8 +120,7 @@ namespace GarroLix.Engines
         /// </summary>
         public async Task<bool> AuthenticateAsync()
         {
-            var authenticationResult = await Authentication.AuthenticateAsync();
-            return authenticationResult;
+            return await Authentication.AuthenticateAsync();
         }
 
         /// <summary>
@@ -355,9 +354,7 @@ namespace GarroLix.Engines
             cancellationToken.ThrowIfCancellationRequested();
 
             var host = AppConfiguration.Environment.ProductPeopleBaseAddress;
-            UriBuilder infoUriBuilder;
-
-            infoUriBuilder = new UriBuilder
+            var infoUriBuilder = new UriBuilder
             {
                 Scheme = Uri.UriSchemeHttps,
                 Host = host,
@@ -477,9 +474,7 @@ namespace GarroLix.Engines
                     var result = await httpResponse.Content.ReadAsStringAsync().ConfigureAwait(false);
                     // The reply must be a JSON array of ValueListItem; a body of "null"
                     // deserialises to a null list.
-                    var queryItems = JsonConvert.DeserializeObject<List<ValueListItem>>(result);
-
-                    return queryItems;
+                    return JsonConvert.DeserializeObject<List<ValueListItem>>(result);
                 }
             }
         }

@@ -343,8 +343,7 @@ namespace GarroLix.Engines
 
                     if (data.Count > 0)
                     {
-                        var auxObj = JsonConvert.DeserializeObject<List<RowRecord>>(data.Data);
-                        list.AppendData(auxObj);
+                        list.AppendData(JsonConvert.DeserializeObject<List<RowRecord>>(data.Data));
 
                         skip += data.Count;
 

@@ -142,8 +142,7 @@ namespace GarroLix.Exceptions
         /// </summary>
         public static void HandleRequestException(HttpResponseMessage httpResponse)
         {
-            var httpStatusCode = httpResponse.StatusCode;
-            switch (httpStatusCode)
+            switch (httpResponse.StatusCode)
             {
                 case System.Net.HttpStatusCode.BadRequest:
                     throw new RequestException(null, httpResponse);

@@ -103,10 +103,8 @@ namespace GarroLix.Forms
 
         public void FillParameterValues()
         {
-            foreach (var (Control, Param) in RuntimeDefinition)
+            foreach (var (control, param) in RuntimeDefinition)
             {
-                var control = Control;
-                var param = Param;
                 if (param.Required || !control.IsEmptyValue)
                 {
                     param.Value = control.Value;

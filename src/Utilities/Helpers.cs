@@ -78,8 +78,7 @@ namespace GarroLix.Utilities
                 otherFieldsExt = $"&{String.Join("&", otherFields)}";
             }
 
-            var query = $"{selectFields}{filterFields}{otherFieldsExt}&$count=true";
-            return query;
+            return $"{selectFields}{filterFields}{otherFieldsExt}&$count=true";
         }
 
         public static T RunSync<T>(Func<Task<T>> task)

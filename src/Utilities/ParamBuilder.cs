@@ -132,7 +132,7 @@ namespace GarroLix.Utilities
             switch (item.DataType)
             {
                 case AttributeDataType.Boolean:
-                    return Convert.ChangeType(value, typeof(Boolean)); ;
+                    return Convert.ChangeType(value, typeof(Boolean));
                 case AttributeDataType.DateTime:
                 case AttributeDataType.Date:
                 case AttributeDataType.Time:
